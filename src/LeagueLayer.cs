@@ -452,7 +452,7 @@ public class LeagueLayer : LayerBase
         else
         {
 
-          numStars = PlayerSettings.instance.Rank();
+          numStars = GGPlayerSettings.instance.Level();
         }
 
         float starsY = -sprite2.localPosition.y + sprite2.height;

@@ -1026,7 +1026,7 @@ public class MatchController : MonoBehaviour {
                 p.walletManager.AddCurrency(CurrencyType.coins, deltaCoins);
                 p.Save();
 
-                if(prevProg < p.Level()) {
+                if(prevLevel < p.Level()) {
                     Analytics.instance.PlayerReachedNewLevel();
                 } 
                 float newProg = p.LevelProgress();

@@ -51,7 +51,7 @@ public class Menu : MonoBehaviour {
 	private void Awake() {
         Time.timeScale = 1;
 
-		PlayerSettings player = PlayerSettings.instance;
+		GGPlayerSettings player = GGPlayerSettings.instance;
 
 	    Debug.Log("Creating android banner");
         Ads.instance.createBanner();
@@ -82,7 +82,7 @@ public class Menu : MonoBehaviour {
 		parameters = new MatchController.MatchParameters();
 
 		CreateMainMenuLayer();
-		PlayerSettings player = PlayerSettings.instance;
+		GGPlayerSettings player = GGPlayerSettings.instance;
 		// The flag is saved before the tutorial is shown, so the tutorial appears once even if the
 		// app is closed during it.
 		if(player.Model.shownMainMenuTutorial == false) {
@@ -424,7 +424,7 @@ public class Menu : MonoBehaviour {
 		Debug.Log("Pozvala se blalalal");
         // On resume the rate prompt opens over whatever layer is active, pushing that layer onto
         // the history.
-        if(!paused && PlayerSettings.instance.CanUseRate())
+        if(!paused && GGPlayerSettings.instance.CanUseRate())
         {
             SetActiveLayer(rateAppLayer, false);
         }
@@ -453,7 +453,7 @@ public class Menu : MonoBehaviour {
 	/// </summary>
 	private void BuyTournament(int tournamentType) 
 	{
-		PlayerSettings player = PlayerSettings.instance;
+		GGPlayerSettings player = GGPlayerSettings.instance;
 		PlayerInventory inventory = PlayerInventory.instance;
 			
 		int money = player.Model.coins;
@@ -467,7 +467,7 @@ public class Menu : MonoBehaviour {
 
 	private void ShowTournamentDialog(int tournamentType) 
 	{
-		PlayerSettings player = PlayerSettings.instance;
+		GGPlayerSettings player = GGPlayerSettings.instance;
 		PlayerInventory inventory = PlayerInventory.instance;
 		
 		int money = player.Model.coins;
