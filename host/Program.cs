@@ -11,7 +11,8 @@ public static class Program
 	{
 		RegisterScenes();
 		Engine.LoadScene(args.Length > 0 ? args[0] : "MatchScene");
-		Engine.Frame();
+		// The load applies at the end of the first frame; Start and the first Update come in the second, as in Unity.
+		Engine.Frames(2);
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			Run(line.Trim());
