@@ -70,14 +70,7 @@ public class TournamentLayer : LayerBase
 			((UIAbstractContainer)this).addChild((UISprite) play);
 		}
 
-		float num = 10f;
-		UIButton back = UIZoomButton.create(sprites2, "back-arrow.png", "back-arrow.png", 0, 0);
-		back.pixelsFromTopLeft((int)((Screen.height - back.height - num) / UI.scaleFactor), (int)(num / UI.scaleFactor));
-		back.onTouchUpInside += delegate(UIButton a)
-		{
-			onBack();
-		};
-		((UIAbstractContainer)this).addChild((UISprite) back);
+		AddBackButton(sprites2, delegate() { onBack(); });
 
 		((UIAbstractContainer)this).endUpdates();
 	}

@@ -45,14 +45,7 @@ public class TournamentSelectLayer : LayerBase
             addChild(prices[i]);
         }
 
-        UITextureInfo backInfo = sprites2.textureInfoForFilename("back-arrow.png");
-        float margin = 10f;
-        UIButton back = UIZoomButton.create(sprites2, "back-arrow.png", "back-arrow.png", 0, 0);
-        back.pixelsFromTopLeft((int)((Screen.height - backInfo.sourceSize.y - margin) / UI.scaleFactor), (int)(margin / UI.scaleFactor));
-        back.onTouchUpInside += delegate(UIButton a) {
-            onBack();
-        };
-        addChild(back);
+        AddBackButton(sprites2, delegate() { onBack(); });
 
         endUpdates();
         ShowPrices();
