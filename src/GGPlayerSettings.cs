@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using System.Text.Json.Serialization;
 using UnityEngine;
 
@@ -59,7 +57,6 @@ public class GGPlayerSettings {
 	static readonly string[] levelNames = { "Rookie", "Amateur", "Club Player", "Pro", "Master", "Champion" };
 	// Coins by streak day; the last one repeats.
 	static readonly int[] dailyPrizes = { 50, 75, 100, 150, 200 };
-	static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
 
 	protected static GGPlayerSettings instance_;
 	public static GGPlayerSettings instance {
@@ -72,16 +69,13 @@ public class GGPlayerSettings {
 	public PlayerModel Model { get; private set; }
 	public WalletManager walletManager;
 
-	static string FilePath { get { return Application.persistentDataPath + "/player.json"; } }
-
 	GGPlayerSettings() {
-		Model = File.Exists(FilePath) ? JsonSerializer.Deserialize<PlayerModel>(File.ReadAllText(FilePath), json) : new PlayerModel();
+		Model = SavedFile.Load<PlayerModel>("player.json");
 		walletManager = new WalletManager(this);
 	}
 
 	public void Save() {
-		Directory.CreateDirectory(Application.persistentDataPath);
-		File.WriteAllText(FilePath, JsonSerializer.Serialize(Model, json));
+		SavedFile.Save("player.json", Model);
 	}
 
 	public string Name() { return Model.name; }
@@ -170,7 +164,7 @@ public class GGPlayerSettings {
 		Save();
 	}
 
-	public void BuyItemCoins(int coins) { walletManager.BuyItem(new SingleCurrencyPrice { currency = CurrencyType.coins, price = coins }); }
+	public void BuyItemCoins(int coins) { walletManager.BuyItemCoins(coins); }
 
 	public void BuyItemDollars(int dollars) { walletManager.BuyItem(new SingleCurrencyPrice { currency = CurrencyType.dollars, price = dollars }); }
 }

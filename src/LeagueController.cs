@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using ProtoModels;
 using UnityEngine;
 
@@ -38,44 +36,50 @@ public class LeagueController
     public static LeagueController instance {
         get {
             if (_instance == null) {
-                _instance = File.Exists(FilePath) ? JsonSerializer.Deserialize<LeagueController>(File.ReadAllText(FilePath), Options) : new LeagueController();
+                _instance = SavedFile.Load<LeagueController>("league.json");
             }
             return _instance;
         }
     }
 
-    static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
-    static string FilePath { get { return Path.Combine(Application.persistentDataPath, "league.json"); } }
-
     void Save()
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(FilePath, JsonSerializer.Serialize(this, Options));
+        SavedFile.Save("league.json", this);
     }
 
     public void CreateLeagueWithFlag(int flag)
     {
-        members = new List<LeagueMemberDAO>();
+        members = CreateMembers(flag, Difficulties);
         round = 0;
         nextMatchTicks = 0;
+        for (int i = 0; i < members.Count; i++) {
+            members[i].prevRank = i;
+        }
+        Save();
+    }
+
+    /// <summary>
+    /// The human first (the player's name, or "You", with that flag), then one computer player of
+    /// each difficulty, with names and flags drawn without repeats. Tournaments are made the same way.
+    /// </summary>
+    public static List<LeagueMemberDAO> CreateMembers(int flag, int[] difficulties)
+    {
         string name = GGPlayerSettings.instance.Name();
-        members.Add(new LeagueMemberDAO { name = name != "Anonymous" ? name : "You", flag = flag, difficulty = 1, isHuman = true });
+        List<LeagueMemberDAO> list = new List<LeagueMemberDAO>();
+        list.Add(new LeagueMemberDAO { name = name != "Anonymous" ? name : "You", flag = flag, difficulty = 1, isHuman = true });
         List<string> names = new List<string>(Names);
         List<int> flags = new List<int>();
         for (int i = 0; i < GameConstants.Instance.FlagsFilenames.Length; i++) {
             if (i != flag) flags.Add(i);
         }
-        foreach (int difficulty in Difficulties) {
+        foreach (int difficulty in difficulties) {
             int n = UnityEngine.Random.Range(0, names.Count);
             int f = UnityEngine.Random.Range(0, flags.Count);
-            members.Add(new LeagueMemberDAO { name = names[n], flag = flags[f], difficulty = difficulty });
+            list.Add(new LeagueMemberDAO { name = names[n], flag = flags[f], difficulty = difficulty });
             names.RemoveAt(n);
             flags.RemoveAt(f);
         }
-        for (int i = 0; i < members.Count; i++) {
-            members[i].prevRank = i;
-        }
-        Save();
+        return list;
     }
 
     public bool isLeagueInProgress()

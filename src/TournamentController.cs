@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using ProtoModels;
 using UnityEngine;
 
@@ -62,27 +60,21 @@ public class Tournament
 
 public class TournamentController
 {
-    static readonly string[] Names = { "Bruno", "Enzo", "Paolo", "Rosa", "Jacques", "Klaus", "Diego", "Olga", "Yannis", "Lena" };
-
     public Tournament tournament;
 
     static TournamentController _instance;
     public static TournamentController instance {
         get {
             if (_instance == null) {
-                _instance = File.Exists(FilePath) ? JsonSerializer.Deserialize<TournamentController>(File.ReadAllText(FilePath), Options) : new TournamentController();
+                _instance = SavedFile.Load<TournamentController>("tournament.json");
             }
             return _instance;
         }
     }
 
-    static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
-    static string FilePath { get { return Path.Combine(Application.persistentDataPath, "tournament.json"); } }
-
     public void Save()
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(FilePath, JsonSerializer.Serialize(this, Options));
+        SavedFile.Save("tournament.json", this);
     }
 
     /// <summary>
@@ -90,21 +82,11 @@ public class TournamentController
     /// </summary>
     public void CreateTournament(int type, int flag)
     {
-        tournament = new Tournament { type = type, rounds = 3 };
-        string name = GGPlayerSettings.instance.Name();
-        tournament.players.Add(new LeagueMemberDAO { name = name != "Anonymous" ? name : "You", flag = flag, difficulty = 1, isHuman = true });
-        List<string> names = new List<string>(Names);
-        List<int> flags = new List<int>();
-        for (int i = 0; i < GameConstants.Instance.FlagsFilenames.Length; i++) {
-            if (i != flag) flags.Add(i);
+        int[] difficulties = new int[7];
+        for (int i = 0; i < difficulties.Length; i++) {
+            difficulties[i] = System.Math.Min(3, 1 + type + i / 3);
         }
-        for (int i = 0; i < 7; i++) {
-            int n = UnityEngine.Random.Range(0, names.Count);
-            int f = UnityEngine.Random.Range(0, flags.Count);
-            tournament.players.Add(new LeagueMemberDAO { name = names[n], flag = flags[f], difficulty = System.Math.Min(3, 1 + type + i / 3) });
-            names.RemoveAt(n);
-            flags.RemoveAt(f);
-        }
+        tournament = new Tournament { type = type, rounds = 3, players = LeagueController.CreateMembers(flag, difficulties) };
         Save();
     }
 }
