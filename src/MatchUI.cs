@@ -21,9 +21,7 @@ public class MatchUI : MonoBehaviour
 
     void SetLabel(string child, string text)
     {
-        Transform t = transform.Find(child);
-        t.gameObject.SetActive(text != null);
-        if (text != null) t.GetComponent<UILabel>().text = text;
+        UITools.ChangeChildText(this, child, text);
     }
 
     string PlayerName(int tag)

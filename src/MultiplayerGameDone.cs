@@ -43,9 +43,7 @@ public class MultiplayerGameDone : MonoBehaviour
 
     void SetLabel(string child, string text)
     {
-        Transform t = transform.Find(child);
-        t.gameObject.SetActive(text != null);
-        if (text != null) t.GetComponent<UILabel>().text = text;
+        UITools.ChangeChildText(this, child, text);
     }
 
     public void ShowAnim(GameParams p)

@@ -16,6 +16,15 @@ public static class UITools {
 		label.text = number.ToString();
 	}
 
+	/// <summary>
+	/// Shows the text on the label of the named child, or hides that child when the text is null.
+	/// </summary>
+	public static void ChangeChildText(Component parent, string child, string text) {
+		Transform t = parent.transform.Find(child);
+		t.gameObject.SetActive(text != null);
+		if (text != null) t.GetComponent<UILabel>().text = text;
+	}
+
 	public static void SetActive(GameObject go, bool active) {
 		if (go != null && go.activeSelf != active) go.SetActive(active);
 	}
