@@ -159,6 +159,8 @@ public class NetworkTests : IDisposable
 	void PeerThrows(int winner)
 	{
 		new MThrowBall { ballPosition = new Vector3(0, 0.5f, 9), ballVelocity = new Vector3(0, 0, -2) }.Send(peer.net);
+		// A real peer sends its board only once the ball has stopped: let the throw arrive before the host plays on.
+		Thread.Sleep(200);
 		host.Do("frames 300");
 		if (jackThrown) mine.Add(true);
 		jackThrown = true;
