@@ -73,6 +73,7 @@ public static class Program
 		foreach (UITextInstance text in UITextInstance.Visible()) Console.WriteLine("text: " + text.text);
 		foreach (UIButton button in UIButton.Visible()) Console.WriteLine("button: " + button.filename);
 		foreach (GameObject go in Engine.SceneObjects.Where(o => o.activeInHierarchy)) {
+			if (go.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod("OnClick", Type.EmptyTypes) != null)) Console.WriteLine("click: " + go.name);
 			UILabel label = go.GetComponent<UILabel>();
 			if (label != null && !string.IsNullOrEmpty(label.text)) Console.WriteLine("label: " + go.name + " = " + label.text);
 			BallBase ball = go.GetComponent<BallBase>();
