@@ -2,33 +2,10 @@
 // prefabs of the jack, the ball and the arena, and the "MatchController").
 using System.Collections.Generic;
 using UnityEngine;
+using static SceneParts;
 
 public static class MatchScene
 {
-    static GameObject Obj(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    static UILabel Label(string name, Transform parent, bool active = true)
-    {
-        GameObject go = Obj(name, parent);
-        go.SetActive(active);
-        return go.AddComponent<UILabel>();
-    }
-
-    static GameObject Click(string name, Transform parent, GameObject target, string method, bool active = true)
-    {
-        UIClickMessage click = Obj(name, parent).AddComponent<UIClickMessage>();
-        click.target = target;
-        click.method = method;
-        click.gameObject.AddComponent<UILabel>().text = name;
-        click.gameObject.SetActive(active);
-        return click.gameObject;
-    }
-
     static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, bool trigger)
     {
         GameObject go = Obj(name, parent);
@@ -69,15 +46,15 @@ public static class MatchScene
         Transform t = go.transform;
         MatchUI ui = go.AddComponent<MatchUI>();
         foreach (string name in new[] { "Player1", "Player2", "Score1", "Score2", "Balls1", "Balls2", "Turn" }) Label(name, t);
-        foreach (string name in new[] { "Message", "Timer", "Disconnect", "OpponentMessage", "MyMessage", "RematchStatus" }) Label(name, t, false);
-        ui.pauseButton = Click("Pause", t, go, "OnPause");
+        foreach (string name in new[] { "Message", "Timer", "Disconnect", "OpponentMessage", "MyMessage", "RematchStatus" }) Label(name, t).gameObject.SetActive(false);
+        ui.pauseButton = Click("Pause", t, go, "OnPause").gameObject;
         ui.pauseMenu = Obj("PauseMenu", t);
         ui.pauseMenu.SetActive(false);
         Click("Resume", ui.pauseMenu.transform, go, "OnResume");
         Click("Exit", ui.pauseMenu.transform, go, "OnExit");
-        ui.messagesButton = Click("Messages", t, go, "OnMessages");
-        ui.waitingForOpponentToStartMessage = Label("WaitingForOpponent", t, false).gameObject;
-        ui.waitingForOpponentToStartMessage.GetComponent<UILabel>().text = "Waiting for the opponent";
+        ui.messagesButton = Click("Messages", t, go, "OnMessages").gameObject;
+        ui.waitingForOpponentToStartMessage = Label("WaitingForOpponent", t, "Waiting for the opponent").gameObject;
+        ui.waitingForOpponentToStartMessage.SetActive(false);
         ui.bottomBocceBall = BocceBall("BottomBocce", t);
         ui.opponentBocceBall = BocceBall("OpponentBocce", t);
 
@@ -86,8 +63,10 @@ public static class MatchScene
         ui.gameDone = done.AddComponent<MultiplayerGameDone>();
         foreach (string name in new[] { "Winner", "FinalScore", "Coins", "Level", "PlayerLevels", "Mission" }) Label(name, done.transform);
         Click("Continue", done.transform, done, "OnContinue");
-        ui.rematchButton = Click("Rematch", done.transform, go, "OnRematch", false);
-        ui.noRematchButton = Click("NoRematch", done.transform, go, "OnNoRematch", false);
+        ui.rematchButton = Click("Rematch", done, go, "OnRematch").gameObject;
+        ui.rematchButton.SetActive(false);
+        ui.noRematchButton = Click("NoRematch", done, go, "OnNoRematch").gameObject;
+        ui.noRematchButton.SetActive(false);
         return ui;
     }
 

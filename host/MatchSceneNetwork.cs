@@ -1,5 +1,6 @@
 // What MatchScene holds for network play: the preset message menu and the end panel's leaderboard positions.
 using UnityEngine;
+using static SceneParts;
 
 public static class MatchSceneNetwork
 {
@@ -34,24 +35,5 @@ public static class MatchSceneNetwork
 		LeaderboardPositionDisplay display = label.gameObject.AddComponent<LeaderboardPositionDisplay>();
 		display.label = label;
 		return display;
-	}
-
-	static UIClickMessage Click(string name, Transform parent, GameObject target, string method)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		UIClickMessage click = go.AddComponent<UIClickMessage>();
-		click.target = target;
-		click.method = method;
-		return click;
-	}
-
-	public static UILabel Label(string name, Transform parent, string text)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		UILabel label = go.AddComponent<UILabel>();
-		label.text = text;
-		return label;
 	}
 }

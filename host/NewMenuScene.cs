@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Alretor;
+using static SceneParts;
 using UnityEngine;
 using BallType = BocceShopConfig.BocceType;
 using Show = BocceShopTab.ShowType;
@@ -221,33 +222,5 @@ public static class NewMenuScene
 		ball.spritePrefab = Add<UISprite>(name + "Layer", go);
 		ball.shadowScale = new Vector3(0.8f, 0.3f, 1);
 		return ball;
-	}
-
-	static T Add<T>(string name, UnityEngine.Object parent = null) where T : Component
-	{
-		return Obj(name, parent).AddComponent<T>();
-	}
-
-	static GameObject Obj(string name, UnityEngine.Object parent = null, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent is GameObject p ? p.transform : ((Component)parent).transform, false);
-		go.SetActive(active);
-		return go;
-	}
-
-	static UILabel Label(string name, UnityEngine.Object parent, string text = null)
-	{
-		UILabel label = Add<UILabel>(name, parent);
-		label.text = text;
-		return label;
-	}
-
-	static UIClickMessage Click(string name, UnityEngine.Object parent, GameObject target, string method)
-	{
-		UIClickMessage click = Add<UIClickMessage>(name, parent);
-		click.target = target;
-		click.method = method;
-		return click;
 	}
 }

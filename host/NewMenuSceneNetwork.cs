@@ -10,7 +10,7 @@ public static class NewMenuSceneNetwork
 		screen.SetActive(false);
 		MultiplayerController controller = screen.AddComponent<MultiplayerController>();
 		controller.roomType = MultiplayerRoomType.Beginner;
-		controller.status = MatchSceneNetwork.Label("MultiplayerStatus", screen.transform, "Play online: click to find an opponent");
+		controller.status = SceneParts.Label("MultiplayerStatus", screen.transform, "Play online: click to find an opponent");
 		return screen;
 	}
 }
