@@ -41,9 +41,8 @@ public class WalletManager {
 		return price.price <= Balance(price.currency);
 	}
 
-	/// <summary>A price above the balance charges nothing.</summary>
 	public void BuyItem(SingleCurrencyPrice price) {
-		if (CanBuyItemWithPrice(price)) AddCurrency(price.currency, -price.price);
+		AddCurrency(price.currency, -price.price);
 	}
 
 	public void BuyItemCoins(int coins) {

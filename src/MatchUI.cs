@@ -18,6 +18,7 @@ public class MatchUI : MonoBehaviour
 
     MatchController match;
     ScoreBoardLayer scoreBoard;
+    bool noFeeForRematch;
 
     void SetLabel(string child, string text)
     {
@@ -139,7 +140,7 @@ public class MatchUI : MonoBehaviour
 
     public void UpdateRematchButton(MultiplayerMatchController.RematchStatus opponentStatus)
     {
-        rematchButton.SetActive(opponentStatus != MultiplayerMatchController.RematchStatus.Declined);
+        rematchButton.SetActive(!noFeeForRematch && opponentStatus != MultiplayerMatchController.RematchStatus.Declined);
         noRematchButton.SetActive(true);
         SetLabel("RematchStatus", opponentStatus == MultiplayerMatchController.RematchStatus.Accepted ? "Opponent wants a rematch"
             : opponentStatus == MultiplayerMatchController.RematchStatus.Declined ? "Opponent left" : null);
@@ -153,6 +154,7 @@ public class MatchUI : MonoBehaviour
 
     public void DisableRematchOnly()
     {
+        noFeeForRematch = true;
         rematchButton.SetActive(false);
         noRematchButton.SetActive(true);
     }

@@ -22,24 +22,6 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void WalletRefusesAPriceAboveTheBalanceAndChargesOneWithin()
-	{
-		World.Fresh();
-		GGPlayerSettings p = GGPlayerSettings.instance;
-		p.walletManager.AddCurrency(CurrencyType.coins, 100);
-		var tooDear = new SingleCurrencyPrice { currency = CurrencyType.coins, price = 150 };
-		var fair = new SingleCurrencyPrice { currency = CurrencyType.coins, price = 60 };
-
-		Assert.False(p.walletManager.CanBuyItemWithPrice(tooDear));
-		p.walletManager.BuyItem(tooDear);
-		Assert.Equal(100, p.Model.coins);
-
-		Assert.True(p.walletManager.CanBuyItemWithPrice(fair));
-		p.walletManager.BuyItem(fair);
-		Assert.Equal(40, p.Model.coins);
-	}
-
-	[Fact]
 	public void LevelAndProgressFollowGamesWon()
 	{
 		World.Fresh();

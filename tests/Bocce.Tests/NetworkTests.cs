@@ -126,7 +126,7 @@ public class NetworkTests : IDisposable
 	}
 
 	// Host and peer meet in a room and both begin; the peer's GUID decides who starts.
-	void Begin(bool hostStarts)
+	void Begin(bool hostStarts, int peerCoins = 500)
 	{
 		World.Fresh();
 		Environment.SetEnvironmentVariable("BOCCE_ROOM_SERVER", server);
@@ -137,7 +137,7 @@ public class NetworkTests : IDisposable
 		WaitFor((int)GGNetwork.GGMessageType.Intro);
 		guid = (hostStarts ? "z" : "-") + Guid.NewGuid();
 		MIntro mine = new MIntro { version = MIntro.currentVersion, myName = "Peer", myFlag = 1, eloRank = 1200, multiplayerWins = 3,
-			multiplayerLoses = 2, level = 2, opponentCoins = 500, opponentPid = "peer", bocceId = peer.intro.bocceId, supportRoomNameGUID = guid };
+			multiplayerLoses = 2, level = 2, opponentCoins = peerCoins, opponentPid = "peer", bocceId = peer.intro.bocceId, supportRoomNameGUID = guid };
 		mine.InitBocceInfoWithPlayerSetting();
 		mine.Send(peer.net);
 		WaitFor(MessageIDS.BEGIN_GAME_PLAY);
@@ -281,6 +281,17 @@ public class NetworkTests : IDisposable
 		peer.net.Send(MessageIDS.BEGIN_GAME_PLAY, true);
 		Assert.Contains("label: Score1 = 0", Until("Turn ="));
 		Assert.Contains("\"coins\":400,", Saved());
+	}
+
+	[Fact]
+	public void RematchStaysOffWhenTheOpponentCannotPayTheFeeEvenIfTheyAccept()
+	{
+		Begin(true, 50);
+		Assert.DoesNotContain("click: Rematch", PlayToEnd(0));
+		peer.net.Send(MessageIDS.REMATCH_ACCEPT, true);
+		string screen = Until("Opponent wants a rematch");
+		Assert.DoesNotContain("click: Rematch", screen);
+		Assert.Contains("click: NoRematch", screen);
 	}
 
 	[Fact]

@@ -115,6 +115,15 @@ public class ScreensTests
 	}
 
 	[Fact]
+	public void CustomisationBuyOnLeavingChargesEvenWithTooLittleMoney()
+	{
+		string saved;
+		Run(null, "push Customisation;click Right;key Escape;click Yes", out saved);
+		Assert.Equal(-200, Coins(saved));
+		Assert.Contains("BocceBall:1", saved);
+	}
+
+	[Fact]
 	public void DailyPrizeIsCollectedOnceADay()
 	{
 		string saved;
