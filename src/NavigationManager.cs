@@ -45,14 +45,15 @@ public class NavigationManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The first screen stays: there is nothing under it to go back to.
+	/// The scene's first screen stays: there is nothing under it to go back to. With no first screen
+	/// the last dialog closes.
 	/// </summary>
 	public void Pop(bool animate) {
-		if (stack.Count < 2) return;
+		if (stack.Count == 0 || (stack.Count == 1 && stack[0].screen == firstScreen)) return;
 		Entry top = stack[stack.Count - 1];
 		stack.RemoveAt(stack.Count - 1);
 		top.screen.SetActive(false);
-		if (top.hidesPrevious) stack[stack.Count - 1].screen.SetActive(true);
+		if (top.hidesPrevious && stack.Count > 0) stack[stack.Count - 1].screen.SetActive(true);
 	}
 
 	public T GetObject<T>() where T : Component {

@@ -9,6 +9,11 @@ public class TournamentMenu : MonoBehaviour {
 	private TournamentLayer layer;
 
 	private void Start() {
+		// With no tournament chosen there is nothing to show: back to the menu, as the back arrow goes.
+		if (TournamentController.instance.tournament == null) {
+			Application.LoadLevel("MenuScene");
+			return;
+		}
 		UIToolkit sprites = GameObject.Find("UIToolkit-Sprites").GetComponent<UIToolkit>() as UIToolkit;
 		UIToolkit sprites2 = GameObject.Find("UIToolkit-Sprites2").GetComponent<UIToolkit>() as UIToolkit;
 		UIToolkit fonts = GameObject.Find("UIToolkit-Fonts").GetComponent<UIToolkit>() as UIToolkit;

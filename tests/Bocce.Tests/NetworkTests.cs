@@ -299,7 +299,7 @@ public class NetworkTests : IDisposable
 	{
 		Begin(true);
 		Until("label: DialogTitle = Timed Out");
-		host.Do("click Ok");
+		Assert.DoesNotContain("DialogTitle", host.Do("click Ok", "screen"));
 		Assert.Contains("label: Winner = Peer wins!", Until("Winner ="));
 		string saved = Saved();
 		Assert.Contains("\"eloRating\":992.3", saved);
