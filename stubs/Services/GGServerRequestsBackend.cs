@@ -27,7 +27,7 @@ public class GGServerRequestsBackend : MonoBehaviour
 	public class ServerRequest
 	{
 		public bool found;
-		public string pid, name;
+		public string name;
 		public int position, score;
 	}
 
@@ -68,7 +68,7 @@ public class GGServerRequestsBackend : MonoBehaviour
 		row.level = request.level;
 		row.score += request.score;
 		File.WriteAllLines(TablePath, rows.Select(r => string.Join("\t", r.pid, r.name, r.country, r.level, r.score)));
-		onComplete(new ServerRequest { found = true, pid = id, name = row.name, score = row.score });
+		onComplete(new ServerRequest { found = true, name = row.name, score = row.score });
 	}
 
 	/// <summary>The player's rank by score.</summary>
@@ -77,9 +77,9 @@ public class GGServerRequestsBackend : MonoBehaviour
 		List<Row> rows = Load().OrderByDescending(r => r.score).ToList();
 		int index = rows.FindIndex(r => r.pid == playerPid);
 		if (index < 0) {
-			onComplete(new ServerRequest { pid = playerPid });
+			onComplete(new ServerRequest());
 			return;
 		}
-		onComplete(new ServerRequest { found = true, pid = playerPid, name = rows[index].name, position = index + 1, score = rows[index].score });
+		onComplete(new ServerRequest { found = true, name = rows[index].name, position = index + 1, score = rows[index].score });
 	}
 }

@@ -36,13 +36,11 @@ public class UIAbstractContainer : UIObject
 
 public class UIText
 {
-	public UIToolkit toolkit;
-	public string fontName, fontFile;
 	public float lineWrapWidth;
 	public UITextLineWrapMode wrapMode;
 	public UITextVerticalAlignMode verticalAlignMode;
 
-	public UIText(UIToolkit toolkit, string fontName, string fontFile) { this.toolkit = toolkit; this.fontName = fontName; this.fontFile = fontFile; }
+	public UIText(UIToolkit toolkit, string fontName, string fontFile) { }
 
 	public UITextInstance addTextInstance(string text, float x, float y) => new UITextInstance(text) { localPosition = new Vector3(x, -y, 0) };
 

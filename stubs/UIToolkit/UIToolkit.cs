@@ -4,12 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum UIAnimationProperty { Position, Scale, Alpha }
+public enum UIAnimationProperty { Position }
 public enum UIxAnchor { Left, Right, Center }
 public enum UIyAnchor { Top, Bottom, Center }
 public enum UITextLineWrapMode { None, MinimumLength, AlwaysHyphenate }
-public enum UITextAlignMode { Left, Center, Right }
-public enum UITextVerticalAlignMode { Top, Middle, Bottom }
+public enum UITextAlignMode { Center }
+public enum UITextVerticalAlignMode { Top }
 
 public class UI { public static int scaleFactor => 1; }
 
@@ -23,7 +23,6 @@ public static class Easing
 {
 	public static class Linear
 	{
-		public static float easeIn(float t) => t;
 		public static float easeOut(float t) => t;
 		public static float easeInOut(float t) => t;
 	}
@@ -32,10 +31,8 @@ public static class Easing
 // The art is missing: animations end on their target value at once.
 public static class UIAnimationExtensions
 {
-	public static void to(this UIObject o, float duration, UIAnimationProperty p, Vector3 target, Func<float, float> ease) => o.localPosition = target;
 	public static void fromTo(this UIObject o, float duration, UIAnimationProperty p, Vector3 from, Vector3 target, Func<float, float> ease) => o.localPosition = target;
 	public static void to(this UISprite o, float duration, UIAnimationProperty p, Vector3 target, Func<float, float> ease) => o.localPosition = target;
-	public static void fromTo(this UISprite o, float duration, UIAnimationProperty p, Vector3 from, Vector3 target, Func<float, float> ease) => o.localPosition = target;
 }
 
 public class UIToolkit : MonoBehaviour

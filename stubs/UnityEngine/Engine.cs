@@ -20,8 +20,6 @@ namespace UnityEngine
         static int fixedSteps;
         static bool inFixed;
 
-        public static Action<string> Log = Console.WriteLine;
-
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
         public static void LoadScene(string name) => pendingScene = name;
 

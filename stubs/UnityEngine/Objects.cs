@@ -41,7 +41,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool activeSelf_ = true, dontDestroy, prefab, dying;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -141,9 +140,6 @@ namespace UnityEngine
     }
 
     public class ScriptableObject : Object { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }

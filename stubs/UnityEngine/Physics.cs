@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force }
 
     public class Rigidbody : Component
     {
@@ -15,31 +15,23 @@ namespace UnityEngine
 
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
-            switch (mode)
-            {
-                case ForceMode.Force: force += f; break;
-                case ForceMode.Acceleration: force += f * mass; break;
-                case ForceMode.Impulse: velocity += f / mass; break;
-                default: velocity += f; break;
-            }
+            force += f;
         }
     }
 
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
 
         // World axis-aligned box; rotation is ignored.
         internal void Bounds(out Vector3 min, out Vector3 max)
         {
-            Vector3 s = transform.lossyScale, c = transform.position + Vector3.Scale(center, s);
+            Vector3 s = transform.lossyScale, c = transform.position;
             Vector3 h = Vector3.Scale(size, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z))) / 2;
             min = c - h;
             max = c + h;
@@ -48,9 +40,7 @@ namespace UnityEngine
 
     public class Collision
     {
-        public Collider collider;
-        public GameObject gameObject;
-        internal Collision(Collider c) { collider = c; gameObject = c.gameObject; }
+        internal Collision() { }
     }
 
     public static class Physics
@@ -75,7 +65,7 @@ namespace UnityEngine
             foreach (var g in Engine.SceneObjects)
                 foreach (var c in g.comps)
                     if (c is Rigidbody rb && Live(rb)) bodies.Add(rb);
-                    else if (c is BoxCollider bc && bc.enabled && Live(bc)) boxes.Add(bc);
+                    else if (c is BoxCollider bc && Live(bc)) boxes.Add(bc);
 
             var touching = new HashSet<(Rigidbody, BoxCollider)>();
             foreach (var rb in bodies)
@@ -87,7 +77,7 @@ namespace UnityEngine
                 rb.force = Vector3.zero;
                 rb.velocity += acc * dt;
                 rb.transform.position += rb.velocity * dt;
-                if (own is null || !own.enabled) continue;
+                if (own is null) continue;
                 foreach (var box in boxes)
                 {
                     if (box.isTrigger || box.GetComponent<Rigidbody>() != null) continue;   // no body-body contact
@@ -102,8 +92,8 @@ namespace UnityEngine
                     touching.Add((rb, box));
                     if (!contacts.Contains((rb, box)))
                     {
-                        Tell(rb.gameObject, "OnCollisionEnter", new Collision(box));
-                        Tell(box.gameObject, "OnCollisionEnter", new Collision(own));
+                        Tell(rb.gameObject, "OnCollisionEnter", new Collision());
+                        Tell(box.gameObject, "OnCollisionEnter", new Collision());
                     }
                 }
             }

@@ -71,8 +71,8 @@ namespace UnityEngine
             }
         }
         public static void LoadLevel(string name) => Engine.LoadScene(name);
-        public static void OpenURL(string url) => Engine.Log("OpenURL " + url);
-        public static void Quit() => Engine.Log("Quit");
+        public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
+        public static void Quit() => Console.WriteLine("Quit");
     }
 
     public static class Resources
@@ -94,14 +94,12 @@ namespace UnityEngine
             if (o != null && o.name == null) o.name = Path.GetFileName(name);
             return o;
         }
-        public static T Load<T>(string name) where T : Object => Load(name, typeof(T)) as T;
     }
 
     public static class Debug
     {
-        public static void Log(object message) => Engine.Log(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Engine.Log("Warning: " + message);
-        public static void LogError(object message) => Engine.Log("Error: " + message);
+        public static void Log(object message) => Console.WriteLine(message?.ToString() ?? "Null");
+        public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 
     public class Material : Object

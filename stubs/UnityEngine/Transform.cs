@@ -81,7 +81,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60;
+        const float FieldOfView = 60;
 
         public static Camera main
         {
@@ -100,7 +100,7 @@ namespace UnityEngine
             }
         }
 
-        float TanHalf => Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
+        float TanHalf => Mathf.Sin(FieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(FieldOfView * Mathf.Deg2Rad / 2);
         float Aspect => (float)Screen.width / Screen.height;
 
         // Screen pixels from the bottom left; the ray starts at the camera.
