@@ -117,12 +117,14 @@ public static class NewMenuScene
 	{
 		GameObject view = Obj("CustomisationView", null, false);
 		BocceAssembler assembler = Add<BocceAssembler>("ShopBocce", view);
+		assembler.gameObject.AddComponent<Renderer>();
 		BocceCustomisationCamera cam = Add<BocceCustomisationCamera>("CustomisationCamera", view);
 		cam.bocceHolder = assembler.transform;
 
 		GameObject go = Obj("Customisation", null, false);
 		BocceCustomisationLayer layer = go.AddComponent<BocceCustomisationLayer>();
 		layer.bocceAssembler = assembler;
+		layer.shopBocceMaterial = new Material();
 		layer.bocceCustomizationView = view;
 		layer.cam = cam;
 		layer.tabController = go.AddComponent<UITabController>();

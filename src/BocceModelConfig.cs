@@ -91,18 +91,3 @@ public class BocceModelConfig : ScriptableObjectSingleton<BocceModelConfig>
         for (int i = 0; i < assembler.looks.Length; i++) assembler.looks[i] = -1;
     }
 }
-
-// Keeps the look applied to each part of a ball (-1: none) and the ball's material.
-public class BocceAssembler : MonoBehaviour
-{
-    public int[] looks = { -1, -1, -1 };
-    public Material material;
-
-    // With keepColor the new material takes the colour the ball shows now.
-    public void SetMaterial(Material m, bool keepColor)
-    {
-        Renderer r = GetComponent<Renderer>();
-        if (keepColor && r != null) m.color = r.material.color;
-        material = m;
-    }
-}

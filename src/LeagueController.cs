@@ -97,7 +97,7 @@ public class LeagueController
         return isLeagueInProgress() && round >= Rounds();
     }
 
-    public object MatchesRemaining()
+    public int MatchesRemaining()
     {
         return Rounds() - round;
     }

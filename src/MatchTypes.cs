@@ -13,6 +13,5 @@ public interface MatchEventsDelegate
 
 public enum ArenaType
 {
-    Default,
-    Garden
+    Default
 }

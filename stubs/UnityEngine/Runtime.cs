@@ -125,6 +125,7 @@ namespace UnityEngine
                 if (!own) { shared = shared is null ? new Material() : new Material(shared); own = true; }
                 return shared;
             }
+            set { shared = value; own = false; }
         }
     }
 
