@@ -26,16 +26,3 @@ public class UITabController : MonoBehaviour {
 		return tab == null ? null : tab.layer;
 	}
 }
-
-/// <summary>
-/// A tab button: clicking it shows its layer.
-/// </summary>
-public class UITab : MonoBehaviour {
-
-	public UITabController controller;
-	public GameObject layer;
-
-	public void OnClick() {
-		controller.Select(this);
-	}
-}

@@ -61,16 +61,3 @@ public static class UITools {
 		else AlignToLeftOnScroll(widget, scroll, offset, false);
 	}
 }
-
-/// <summary>
-/// A button wired in the scene to a public method of another object.
-/// </summary>
-public class UIClickMessage : MonoBehaviour {
-
-	public GameObject target;
-	public string method;
-
-	public void OnClick() {
-		target.SendMessage(method);
-	}
-}
