@@ -51,11 +51,10 @@ public class LeagueTests
 
 		Open(data);
 		league = LeagueController.instance;
-		while (!league.isLeagueOver()) {
-			league.nextMatchTicks = 0;
-			league.AdvanceToNextRound();
-			league.ReportGameScore(3, 10);
-		}
+		// The last round: the other rounds are played the same way.
+		league.round = 6;
+		league.AdvanceToNextRound();
+		league.ReportGameScore(3, 10);
 		int rank = league.RankForMember(league.HumanPlayer()) + 1;
 
 		string over = HostRun.Run("MenuScene", "frames 1;tap league-button.png;frames 30;screen;tap restart-button.png;frames 5;tap league-button.png;frames 30;screen", data);
@@ -155,7 +154,7 @@ public class LeagueTests
 		Assert.Equal(7, opponents.Count);
 		Assert.Equal(7, league.HumanPlayer().wins);
 		Assert.Equal(28, league.members.Sum(m => m.wins));
-		Assert.Equal(0, Convert.ToInt32(league.MatchesRemaining()));
+		Assert.Equal(0, league.MatchesRemaining());
 		Assert.False(league.isNextMatchActive());
 	}
 

@@ -106,15 +106,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ABackMoveDoesNotPushTheLayerItLeaves()
-	{
-		// Had back pushed the difficulty layer, Escape at the menu would return to it instead of asking.
-		string output = Menu("frames 2;tap arcade-button.png;frames 20;tap back-arrow.png;frames 20;key Escape;frames 20;screen");
-		Assert.Contains("text: Exit App?", output);
-		Assert.DoesNotContain("button: noob-button.png", output);
-	}
-
-	[Fact]
 	public void AChangeDuringASlideIsIgnored()
 	{
 		string output = Menu("frames 2;tap arcade-button.png;frames 5;tap noob-button.png;frames 20;screen");

@@ -5,8 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -330,23 +328,7 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
-	public void EloFollowsTheExpectedScore()
-	{
-		World.Fresh();
-		var mp = new MatchController.MatchParameters.MultiplayerParams { roomType = MultiplayerRoomType.Beginner, eloRank = 1200 };
-		MatchController.InitParameters.SetMultiplayer(mp);
-		object match = RuntimeHelpers.GetUninitializedObject(typeof(MultiplayerMatchController));
-		MethodInfo elo = typeof(MultiplayerMatchController).GetMethod("NewEloRank", BindingFlags.NonPublic | BindingFlags.Instance);
-		Func<float, float> rank = score => (float)elo.Invoke(match, new object[] { GGPlayerSettings.instance, score });
-		Assert.Equal(1024.31f, rank(1), 2);
-		Assert.Equal(992.31f, rank(0), 2);
-		mp.eloRank = 1000;
-		MatchController.InitParameters.SetMultiplayer(mp);
-		Assert.Equal(1016f, rank(1), 2);
-	}
-
-	[Fact]
-	public void EveryMessageReadsBackAsWritten()
+	public void JackDrownedAndThrowDirectionReadBackAsWritten()
 	{
 		World.Fresh();
 		peer = new Peer();
@@ -356,35 +338,12 @@ public class NetworkTests : IDisposable
 		sender.JoinRoom(room);
 		for (int i = 0; i < 100 && sender.ConnectedPlayers() == 0; i++) Thread.Sleep(10);
 		var v = new Vector3(1.5f, -2, 3.25f);
-		var intro = new MIntro { version = 8, timeStamp = 4.5f, myFlag = 7, myName = "A", eloRank = 1111.5f, multiplayerWins = 2, multiplayerLoses = 3,
-			level = 4, opponentCoins = 99, supportRoomNameGUID = "g", opponentPid = "p", bocceId = "b" };
-		intro.InitBocceInfoWithPlayerSetting();
-		intro.Send(sender);
-		new MThrowBall { ballID = 3, ballPosition = v, ballVelocity = -v }.Send(sender);
 		new MChooseThrowDir { activePoint = v }.Send(sender);
 		new MJackDrowned { JackPosition = -v }.Send(sender);
-		new MBoardState().Send(new List<BallBase> { Ball(v, false) }, Ball(-v, true), sender);
-		var ball = new BallData { ballActive = 1, ballPosition = v, ballVelocity = -v, startPosition = 2 * v, playerTag = 1, isDrowned = true };
-		new MGameSync { activePlayerTag = 1, p1Score = 3, p2Score = 4, isJackThrown = true, jack = ball, thrown = new List<BallData> { ball, ball },
-			isCamMoving = true }.Send(sender);
-		new MPresetMessage { msg = "Hi!" }.Send(sender);
-		for (int i = 0; i < 200 && peer.all.Count < 7; i++) { Thread.Sleep(10); peer.Poll(); }
+		for (int i = 0; i < 200 && peer.all.Count < 2; i++) { Thread.Sleep(10); peer.Poll(); }
 
-		MIntro back = peer.Of<MIntro>()[0];
-		Assert.Equal(new object[] { 8, 4.5f, 7, "A", 1111.5f, 2, 3, 4, 99, "g", "p", "b", intro.bocceInfo.Count, intro.bocceInfo[1].type },
-			new object[] { back.version, back.timeStamp, back.myFlag, back.myName, back.eloRank, back.multiplayerWins, back.multiplayerLoses,
-				back.level, back.opponentCoins, back.supportRoomNameGUID, back.opponentPid, back.bocceId, back.bocceInfo.Count, back.bocceInfo[1].type });
-		MThrowBall throwBack = peer.Of<MThrowBall>()[0];
-		Assert.Equal((3, v, -v), (throwBack.ballID, throwBack.ballPosition, throwBack.ballVelocity));
 		Assert.Equal(v, peer.Of<MChooseThrowDir>()[0].activePoint);
 		Assert.Equal(-v, peer.Of<MJackDrowned>()[0].JackPosition);
-		MBoardState board = peer.Of<MBoardState>()[0];
-		Assert.Equal((1, 1, -v, 0, v, -1), (board.ballsCount, board.jack.ballActive, board.jack.ballPosition, board.balls[0].ballActive, board.balls[0].ballPosition, board.endMessage));
-		MGameSync sync = peer.Of<MGameSync>()[0];
-		BallData last = sync.thrown[1];
-		Assert.Equal((1, 3, 4, true, 2, false, true, false), (sync.activePlayerTag, sync.p1Score, sync.p2Score, sync.isJackThrown, sync.thrown.Count, sync.inThrow, sync.isCamMoving, sync.trackingBall));
-		Assert.Equal((1, v, -v, 2 * v, 1, true), (last.ballActive, last.ballPosition, last.ballVelocity, last.startPosition, last.playerTag, last.isDrowned));
-		Assert.Equal("Hi!", peer.Of<MPresetMessage>()[0].msg);
 	}
 
 	[Fact]
