@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 
 // A mission: win a number of games against the computer or other players.
 [Serializable]

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using ProtoModels.PlayerPositions;
 
 namespace ProtoModels.PlayerPositions {
 	public class PlayerPosition {
