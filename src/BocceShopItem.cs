@@ -68,11 +68,11 @@ public class BocceShopItem : MonoBehaviour {
 	}
 
 	public void OnClick() {
-		// Checks run in order: in use, then locked, then owned, so an owned ball is never blocked
-		// by its lock.
+		// Checks run in order: in use, then locked and not owned, then owned, so an owned ball is
+		// never blocked by its lock.
 		if (bocce.isUsed) return;
 
-		if (bocce.isLocked) {
+		if (bocce.isLocked && !bocce.isOwned) {
 			UIDialog.instance.ShowOk("Play To Unlock", "Play Multiplayer to unlock at star level " + bocce.lockCondition.minLevel, "Ok", null);
 			return;
 		}

@@ -59,6 +59,11 @@ public class ScreensTests
 		Assert.Contains("DialogText = Play Multiplayer to unlock at star level 4", s[1]);
 		Assert.DoesNotContain("Dialog", s[2]);
 		Assert.Equal(1000, Coins(saved));
+
+		// A ball owned while still locked is used, not blocked.
+		s = Run("{\"coins\":1000,\"ownedItems\":[\"BOCCE_BALL_Champion\"]}", "push Shop;click OwnedTab;click 0001;screen", out saved);
+		Assert.DoesNotContain("Dialog", s[0]);
+		Assert.True(s[0].IndexOf("= Use\n") < s[0].IndexOf("= Using"));
 	}
 
 	[Fact]
