@@ -103,12 +103,12 @@ public class Menu : MonoBehaviour {
 	
 	/// <summary>
 	/// With an empty history this targets mainMenuLayer. If that is already active, SetActiveLayer
-	/// does nothing.
+	/// does nothing. During a slide it does nothing either, so no history entry is lost.
 	/// </summary>
 	private void GoBack() {
 		LayerBase newActiveLayer = mainMenuLayer;
 		
-		if (history.Count > 0) {
+		if (history.Count > 0 && !inAnimation) {
 			newActiveLayer = history.Pop();
 
 			Debug.Log("Remove layer from queue " + history.Count );
@@ -379,6 +379,8 @@ public class Menu : MonoBehaviour {
 				SetActiveLayer(selectOpponent, false);
 			}
 			else if (parameters.gameMode == MatchController.GameMode.GameModeLeague) {
+				// During a slide the layer change would be ignored, so the flag is too.
+				if (inAnimation) return;
 				LeagueController.instance.CreateLeagueWithFlag(tag);
 				leagueLayer.Init(sprites, sprites2, fonts);
 				leagueLayer.hidden = true;

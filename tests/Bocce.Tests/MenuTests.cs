@@ -112,5 +112,15 @@ public class MenuTests
 		Assert.DoesNotContain("no visible button", output);
 		Assert.Contains("button: noob-button.png", output);
 		Assert.DoesNotContain("button: flag-", output);
+
+		// A second back during the slide loses no history: the next back reaches the main menu.
+		string back = Menu("frames 2;tap arcade-button.png;frames 20;tap noob-button.png;frames 20;key Escape;frames 5;key Escape;frames 20;key Escape;frames 20;screen");
+		Assert.Contains("button: arcade-button.png", back);
+		Assert.DoesNotContain("Exit App?", back);
+
+		// A league flag during the slide in is ignored; the flag after it opens the league, and back returns to the menu.
+		string league = Menu("frames 2;tap league-button.png;frames 5;tap flag-france.png;frames 20;tap flag-france.png;frames 20;key Escape;frames 20;screen");
+		Assert.Contains("button: arcade-button.png", league);
+		Assert.DoesNotContain("Exit App?", league);
 	}
 }
