@@ -695,10 +695,9 @@ public class MultiplayerMatchController: MatchController, DisconnectHandlerDeleg
 			}
 		}
 		if (sync.isCamMoving) {
-			// Assumes at least one thrown ball exists whenever the sender reported a moving
-			// camera.
+			// With no thrown ball the camera follows the jack, as tracking does above.
 			cameraController.ballStop = jack.getBallPosition ().z + cameraController.minDistance * 0.33f;
-			cameraController.FollowBall (thrown [thrown.Count - 1]);
+			cameraController.FollowBall (thrown.Count > 0 ? thrown [thrown.Count - 1] : jack);
 		}
 
 		canReceiveGameMessages = true;

@@ -328,6 +328,18 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
+	public void AGameSyncWithOnlyTheJackAndAMovingCameraLetsPlayGoOn()
+	{
+		Begin(true);
+		new MGameSync { activePlayerTag = 0, isJackThrown = true, jack = new BallData { ballPosition = jackAt, startPosition = jackAt },
+			thrown = new List<BallData>(), inThrow = true, inThrowBall = new BallData(), isCamMoving = true }.Send(peer.net);
+		Until("Turn = Peer throws");
+		new MThrowBall { ballPosition = new Vector3(0, 0.5f, 9), ballVelocity = new Vector3(0, 0, -2) }.Send(peer.net);
+		// The throw is played, not stored behind a closed gate: the ball has left the hand.
+		Assert.DoesNotContain("ball: Ball tag=1 (-0.00, 0.50, 12.06)", host.Do("frames 300", "screen"));
+	}
+
+	[Fact]
 	public void JackDrownedAndThrowDirectionReadBackAsWritten()
 	{
 		World.Fresh();
