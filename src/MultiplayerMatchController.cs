@@ -866,10 +866,11 @@ public class MultiplayerMatchController: MatchController, DisconnectHandlerDeleg
 	}
 
 	void OnApplicationPause(bool paused) {
-		// Without a disconnect handler, pausing the app leaves the match, and in multiplayer the
-		// menu is told to return to the multiplayer screen. With one, the connection is dropped on
-		// pause and re-established on resume.
+		// Without a disconnect handler, pausing the app leaves the match (resuming does nothing), and
+		// in multiplayer the menu is told to return to the multiplayer screen. With one, the
+		// connection is dropped on pause and re-established on resume.
 		if (disconnectHandler == null) {
+			if (!paused) return;
 			if (InitParameters.gameMode == GameMode.GameModeMultiplayer) {
 				MainNavigationManager.InitParameters.multiplayerPush = true;
 			}

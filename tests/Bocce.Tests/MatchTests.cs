@@ -99,6 +99,19 @@ public class MatchTests
     }
 
     [Fact]
+    public void ResumingTheAppKeepsTheMatchAndPausingLeavesIt()
+    {
+        MatchController mc = Scene();
+        MethodInfo pause = typeof(MultiplayerMatchController).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance);
+        pause.Invoke(mc, new object[] { false });
+        Engine.Frames(2);
+        Assert.Equal("MatchScene", Application.loadedLevelName);
+        pause.Invoke(mc, new object[] { true });
+        Engine.Frames(2);
+        Assert.Equal("MenuScene", Application.loadedLevelName);
+    }
+
+    [Fact]
     public void AFrameScoresTheBallsNearerThanTheOpponentsBest()
     {
         MatchController mc = Scene();
