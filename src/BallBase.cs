@@ -191,7 +191,7 @@ public class BallBase : MonoBehaviour
 			myRigidbody.AddForce(frictionForce, ForceMode.Force);
 
 		//Rotate the ball
-	    float rotation = 180 * (myRigidbody.velocity.magnitude * Time.fixedDeltaTime) / (2 * 3.1415926535f * myTransform.localScale.x);
+	    float rotation = 360 * (myRigidbody.velocity.magnitude * Time.fixedDeltaTime) / (2 * 3.1415926535f * myTransform.localScale.x);
 	    // hitGround is set only by a collision while tracking, so a thrown ball starts spinning
 	    // only after its first contact.
 	    if (hitGround)	    

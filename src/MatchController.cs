@@ -71,7 +71,7 @@ public class MatchController : MonoBehaviour {
         public Tournament tournament = null;
         public ArenaType arenaType;
         public int EloRatingK;
-        public int SinglePlayerOpponentBocce = UnityEngine.Random.Range(0, SinglePlayerBocceConfig.instance.bocce.Count-1);
+        public int SinglePlayerOpponentBocce = UnityEngine.Random.Range(0, SinglePlayerBocceConfig.instance.bocce.Count);
 
         public MatchEventsDelegate eventsDelegate = null;
 
@@ -240,9 +240,9 @@ public class MatchController : MonoBehaviour {
         if(InitParameters.gameMode == GameMode.GameModePassToPlay){
 
             InitParameters.player1Name = "Player1";
-            InitParameters.player1Flag = UnityEngine.Random.Range(0, Enum.GetNames(typeof(GameConstants.Flags)).Length-1);
+            InitParameters.player1Flag = UnityEngine.Random.Range(0, Enum.GetNames(typeof(GameConstants.Flags)).Length);
             InitParameters.player2Name = "Player2";
-            InitParameters.player2Flag = UnityEngine.Random.Range(0, Enum.GetNames(typeof(GameConstants.Flags)).Length-1);
+            InitParameters.player2Flag = UnityEngine.Random.Range(0, Enum.GetNames(typeof(GameConstants.Flags)).Length);
 
             GameObject humanGo2 = new GameObject("Human");
             HumanPlayer human2 = humanGo2.AddComponent<HumanPlayer>();

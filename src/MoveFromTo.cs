@@ -31,6 +31,7 @@ public class MoveFromTo {
         if (distance < minDistance)
         {
             transform.position = end;
+            shouldMove = false;
             if (onMoveDone != null) onMoveDone();
             return;
         }
