@@ -47,7 +47,7 @@ public static class World
 		Program.RegisterScenes();
 	}
 
-	/// <summary>Nulls every static field that holds a game singleton (or the match parameters), keeping the data folder.</summary>
+	/// <summary>Nulls every static field that holds a game singleton (or the match parameters, or the scene a match returns to), keeping the data folder.</summary>
 	public static void ResetStatics()
 	{
 		Type[] game = typeof(MatchController).Assembly.GetTypes();
@@ -59,7 +59,7 @@ public static class World
 		foreach (Type t in types)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (f.IsLiteral || f.IsInitOnly || f.FieldType.IsValueType) continue;
-				if (f.FieldType.IsAssignableFrom(t) || t.IsAssignableFrom(f.FieldType) || f.Name.ToLower().Contains("instance") || f.Name == "parameters")
+				if (f.FieldType.IsAssignableFrom(t) || t.IsAssignableFrom(f.FieldType) || f.Name.ToLower().Contains("instance") || f.Name == "parameters" || f.Name == "mainScene")
 					f.SetValue(null, null);
 			}
 	}
