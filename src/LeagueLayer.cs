@@ -66,71 +66,68 @@ public class LeagueLayer : LayerBase
       futura19 = new UIText(fonts, "futura-19", "futura-19.png");
       futura14 = new UIText(fonts, "futura-14", "futura-14.png");
 
-      ((UIAbstractContainer)this).beginUpdates();
+      beginUpdates();
 
       CreateMatchDisplay();
       CreateLeagueList();
 
-      float num = 10f;
+      float margin = 10f;
       UIButton pause = UIZoomButton.create(sprites2, "back-arrow.png", "back-arrow.png", 0, 0);
       // Puts the arrow in the bottom-left corner with a 10-pixel margin. Offsets are computed in
       // screen pixels and divided by UI.scaleFactor before being passed.
-      pause.pixelsFromTopLeft((int)((Screen.height - pause.height - num) / UI.scaleFactor), (int)(num / UI.scaleFactor));
+      pause.pixelsFromTopLeft((int)((Screen.height - pause.height - margin) / UI.scaleFactor), (int)(margin / UI.scaleFactor));
       pause.onTouchUpInside += delegate(UIButton a)
       {
         onBack();
       };
-      ((UIAbstractContainer)this).addChild((UISprite) pause);
+      addChild(pause);
 
-      ((UIAbstractContainer)this).endUpdates();
+      endUpdates();
     }
 
     private void CreateMatchDisplay()
     {
-      float num = 10f;
-
-      float num3 = Screen.height * 0.3390625f;
-      float num4 = 280f * UI.scaleFactor;
-      float num6 = Screen.width * 0.5f;
+      float panelWidth = 280f * UI.scaleFactor;
+      float centerX = Screen.width * 0.5f;
 
       LeagueController league = LeagueController.instance;
 
-      UISprite sprite = sprites2.addSprite("panel-center.png");
+      UISprite panel = sprites2.addSprite("panel-center.png");
       // When 2.5 panel widths do not fit the screen, the centre moves right by the overflow. With
-      // a 300-wide panel on a 700-wide screen, num6 goes from 350 to 400.
-      if (sprite.width * 2.5 > Screen.width)
+      // a 300-wide panel on a 700-wide screen, centerX goes from 350 to 400.
+      if (panel.width * 2.5 > Screen.width)
       {
-        num6 += sprite.width * 2.5f - (float)Screen.width;
+        centerX += panel.width * 2.5f - Screen.width;
       }
-      sprite.setSize(num4 * 0.5f, sprite.height);
+      panel.setSize(panelWidth * 0.5f, panel.height);
       float top = 60 * UI.scaleFactor;
-      sprite.pixelsFromTopLeft((int)(top / UI.scaleFactor), (int)(num6 / UI.scaleFactor));
-      Color color = sprite.color;
-      color.a = 0.25f;
-      sprite.color = color;
-      ((UIAbstractContainer)this).addChild((UISprite) sprite);
+      panel.pixelsFromTopLeft((int)(top / UI.scaleFactor), (int)(centerX / UI.scaleFactor));
+      Color panelColor = panel.color;
+      panelColor.a = 0.25f;
+      panel.color = panelColor;
+      addChild(panel);
 
-      UISprite sprite2 = sprites2.addSprite("panel-center.png");
-      // The negative width makes this half mirror the first one around num6, so the two halves
+      UISprite mirroredPanel = sprites2.addSprite("panel-center.png");
+      // The negative width makes this half mirror the first one around centerX, so the two halves
       // form one panel.
-      sprite2.setSize(-num4 * 0.5f, sprite.height);
-      sprite2.pixelsFromTopLeft((int)(-sprite.localPosition.y / UI.scaleFactor), (int)(num6 / UI.scaleFactor));
-      sprite2.color = color;
-      ((UIAbstractContainer)this).addChild((UISprite) sprite2);
+      mirroredPanel.setSize(-panelWidth * 0.5f, panel.height);
+      mirroredPanel.pixelsFromTopLeft((int)(-panel.localPosition.y / UI.scaleFactor), (int)(centerX / UI.scaleFactor));
+      mirroredPanel.color = panelColor;
+      addChild(mirroredPanel);
 
       // The image is chosen once, at creation. The tap handler checks the league state again at
       // tap time.
       var file = (league.isLeagueOver() ? "restart-button.png" : "play-button.png");
       actionButton = GGZoomButton.create(sprites2, file, file, 0, 0);
-      float x = sprite.localPosition.x - ((sprite.width * 0.8f));
+      float x = panel.localPosition.x - ((panel.width * 0.8f));
       // Scales the button to fit the space left of the panel, clamped to 75–100% of its size.
       float scale =  x / actionButton.width;
       scale = Mathf.Clamp(scale, 0.75f, 1.0f);
       actionButton.localScale = new Vector3(scale, scale, 1.0f);
 
       // Mathf.Max keeps the button from starting left of the screen edge.
-      actionButton.pixelsFromTopLeft((int)((-sprite.localPosition.y + sprite.height * 0.5 - actionButton.height * 0.5) / UI.scaleFactor), Mathf.Max(0, (int)((sprite.localPosition.x - sprite.width - actionButton.width * 0.35) / UI.scaleFactor)));
-      ((UIAbstractContainer)this).addChild((UISprite) actionButton);
+      actionButton.pixelsFromTopLeft((int)((-panel.localPosition.y + panel.height * 0.5 - actionButton.height * 0.5) / UI.scaleFactor), Mathf.Max(0, (int)((panel.localPosition.x - panel.width - actionButton.width * 0.35) / UI.scaleFactor)));
+      addChild(actionButton);
 
       dialogLayer = new DialogLayer();
       dialogLayer.Init(fonts, sprites, futura19, DialogLayer.Style.Ok);
@@ -191,58 +188,58 @@ public class LeagueLayer : LayerBase
 
       };
 
-      // x2 is the horizontal centre of the "vs" block, a quarter of the button width to the right
-      // of the panel centre.
-      float x2 = num6 + (actionButton.width * 0.25f);
+      // vsCenterX is the horizontal centre of the "vs" block, a quarter of the button width to the
+      // right of the panel centre.
+      float vsCenterX = centerX + (actionButton.width * 0.25f);
 
       LeagueMemberDAO humanPlayer = league.HumanPlayer();
 
       if (!league.isLeagueOver())
       {
-        UISprite sprite3 = sprites.addSprite("vs-string.png");
-        sprite3.pixelsFromTopLeft((int)((-sprite.localPosition.y + (sprite.height - sprite3.height) * 0.5) / UI.scaleFactor), (int)((x2 - (float)sprite3.width * 0.5f) / UI.scaleFactor));
-        ((UIAbstractContainer)this).addChild((UISprite) sprite3);
+        UISprite vs = sprites.addSprite("vs-string.png");
+        vs.pixelsFromTopLeft((int)((-panel.localPosition.y + (panel.height - vs.height) * 0.5) / UI.scaleFactor), (int)((vsCenterX - vs.width * 0.5f) / UI.scaleFactor));
+        addChild(vs);
         // Width given to each name. The names sit 0.7 of this distance to the left and right of
         // the "vs" sprite.
-        float num11 = sprite.width - actionButton.width * 0.25f - (float)sprite3.width;
-        CreateFlagAndName(humanPlayer.flag, humanPlayer.name, -sprite.localPosition.y + (float)sprite.height * 0.5f, x2 - (float)num11 * 0.7f, (float)num11);
+        float nameWidth = panel.width - actionButton.width * 0.25f - vs.width;
+        CreateFlagAndName(humanPlayer.flag, humanPlayer.name, -panel.localPosition.y + panel.height * 0.5f, vsCenterX - nameWidth * 0.7f, nameWidth);
 
         LeagueMemberDAO nextOpponent = league.NextOpponent();
-        CreateFlagAndName(nextOpponent.flag, nextOpponent.name, -sprite.localPosition.y + (float)sprite.height * 0.5f, x2 + (float)num11 * 0.7f, (float)num11);
+        CreateFlagAndName(nextOpponent.flag, nextOpponent.name, -panel.localPosition.y + panel.height * 0.5f, vsCenterX + nameWidth * 0.7f, nameWidth);
 
         clockOnButton = sprites.addSprite("clock-icon.png");
         clockOnButton.pixelsFromTopLeft((int)((-actionButton.localPosition.y - actionButton.height * 0.3f - clockOnButton.height * 0.25) / UI.scaleFactor), (int)((actionButton.localPosition.x + actionButton.width * 0.3 - clockOnButton.width * 0.5f) / UI.scaleFactor));
-        ((UIAbstractContainer)this).addChild((UISprite) clockOnButton);
+        addChild(clockOnButton);
 
         // The clock icons and timer start fully transparent. Update sets their real colours every
         // frame.
-        Color color2 = clockOnButton.color; color2.a = 0;
-        clockOnButton.color = color2;
+        Color hidden = clockOnButton.color; hidden.a = 0;
+        clockOnButton.color = hidden;
 
         futura14.wrapMode = UITextLineWrapMode.None;
         // The placeholder gives the text instance a width, so the timer can be centred under the
-        // "vs" sprite.
+        // "vs" panel.
         time = futura14.addTextInstance("00:00:00", 0, 0);
-        time.pixelsFromTopLeft((int)((-sprite3.localPosition.y + sprite3.height + (clockOnButton.height - time.height) * 0.5) / UI.scaleFactor), (int)((sprite3.localPosition.x + (sprite3.width - time.width) * 0.5) / UI.scaleFactor));
+        time.pixelsFromTopLeft((int)((-vs.localPosition.y + vs.height + (clockOnButton.height - time.height) * 0.5) / UI.scaleFactor), (int)((vs.localPosition.x + (vs.width - time.width) * 0.5) / UI.scaleFactor));
         addChild(time);
-        time.color = color2;
+        time.color = hidden;
 
         clockWithTime = sprites.addSprite("clock-icon.png");
-        clockWithTime.pixelsFromTopLeft((int)((-sprite3.localPosition.y + sprite3.height) / UI.scaleFactor), (int)((time.localPosition.x - clockWithTime.width) / UI.scaleFactor));
-        ((UIAbstractContainer)this).addChild((UISprite) clockWithTime);
-        clockWithTime.color = color2;
+        clockWithTime.pixelsFromTopLeft((int)((-vs.localPosition.y + vs.height) / UI.scaleFactor), (int)((time.localPosition.x - clockWithTime.width) / UI.scaleFactor));
+        addChild(clockWithTime);
+        clockWithTime.color = hidden;
       }
       else
       {
-        float num2 = sprite.width - actionButton.width * 0.25f;
-        float y = -sprite.localPosition.y + (float)sprite.height * 0.5f;
-        float x3 = x2 - num2 * 0.7f;
-        CreateFlagAndName(humanPlayer.flag, humanPlayer.name, y, x3, num2 * 0.4f);
+        float nameWidth = panel.width - actionButton.width * 0.25f;
+        float y = -panel.localPosition.y + panel.height * 0.5f;
+        float nameX = vsCenterX - nameWidth * 0.7f;
+        CreateFlagAndName(humanPlayer.flag, humanPlayer.name, y, nameX, nameWidth * 0.4f);
 
         // RankForMember is zero-based, so 1 is added to get the displayed place.
-        UITextInstance textInstance = futura19.addTextInstance("Rank: " + (league.RankForMember(humanPlayer) + 1) + " place", 0f, 0f);
-        textInstance.pixelsFromTopLeft((int)((y - textInstance.height * 0.5) / UI.scaleFactor), (int)((x3 + (double)(num2 * 0.3f)) / UI.scaleFactor));
-        addChild(textInstance);
+        UITextInstance rank = futura19.addTextInstance("Rank: " + (league.RankForMember(humanPlayer) + 1) + " place", 0f, 0f);
+        rank.pixelsFromTopLeft((int)((y - rank.height * 0.5) / UI.scaleFactor), (int)((nameX + (double)(nameWidth * 0.3f)) / UI.scaleFactor));
+        addChild(rank);
       }
 
       futura14.wrapMode = UITextLineWrapMode.None;
@@ -251,9 +248,9 @@ public class LeagueLayer : LayerBase
       {
         text = "Matches Remaining: " + league.MatchesRemaining();
       }
-      UITextInstance textInstance2 = futura14.addTextInstance(text, 0f, 0f);
-      textInstance2.pixelsFromTopLeft((int)((-sprite.localPosition.y + (float)sprite.height) / UI.scaleFactor), (int)((x2 - (float)textInstance2.width * 0.5f) / UI.scaleFactor));
-      addChild(textInstance2);
+      UITextInstance remaining = futura14.addTextInstance(text, 0f, 0f);
+      remaining.pixelsFromTopLeft((int)((-panel.localPosition.y + panel.height) / UI.scaleFactor), (int)((vsCenterX - remaining.width * 0.5f) / UI.scaleFactor));
+      addChild(remaining);
     }
 
     /// <summary>
@@ -319,14 +316,13 @@ public class LeagueLayer : LayerBase
         return;
       }
 
-      Color white = Color.white;
-      Color color = Color.white;
-      color.a = 0.5f;
-      Color color2 = Color.white;
-      color2.a = 0.0f;
+      Color halfWhite = Color.white;
+      halfWhite.a = 0.5f;
+      Color hidden = Color.white;
+      hidden.a = 0.0f;
 
-      Color timerColor = white;
-      Color buttonColor = color;
+      Color timerColor = Color.white;
+      Color buttonColor = halfWhite;
       // The timer widgets exist only when the league was not over when the display was created.
       if (time == null || clockWithTime == null)
       {
@@ -336,7 +332,7 @@ public class LeagueLayer : LayerBase
       // timer is opaque and the button clock is at half alpha.
       if (league.isNextMatchActive())
       {
-        buttonColor = timerColor = color2;
+        buttonColor = timerColor = hidden;
       }
       else
       {
@@ -367,81 +363,80 @@ public class LeagueLayer : LayerBase
     private void CreateFlagAndName(int flagNum, string nameString, float y, float x, float width)
     {
       // flagNum is used directly as an index into FlagsFilenames.
-      UISprite sprite = this.sprites.addSprite(GameConstants.Instance.FlagsFilenames[flagNum]);
-      Vector3 scale = sprite.scale;
+      UISprite flag = this.sprites.addSprite(GameConstants.Instance.FlagsFilenames[flagNum]);
+      Vector3 scale = flag.scale;
       scale.x = scale.y = 0.5f;
-      sprite.scale = scale;
-      sprite.pixelsFromTopLeft((int)((y - sprite.height * 0.85) / UI.scaleFactor), (int)((x - sprite.width * 0.5) / UI.scaleFactor));
-      ((UIAbstractContainer)this).addChild(sprite);
+      flag.scale = scale;
+      flag.pixelsFromTopLeft((int)((y - flag.height * 0.85) / UI.scaleFactor), (int)((x - flag.width * 0.5) / UI.scaleFactor));
+      addChild(flag);
 
-      float num = 5f;
+      float gap = 5f;
       futura14.lineWrapWidth = width;
       futura14.wrapMode = UITextLineWrapMode.MinimumLength;
       futura14.verticalAlignMode = UITextVerticalAlignMode.Top;
-      UITextInstance textInstance = futura14.addTextInstance(nameString, 0f, 0f);
-      textInstance.pixelsFromTopLeft((int)((-sprite.localPosition.y + sprite.height - textInstance.height*0.15 + num) / UI.scaleFactor), (int)((x - textInstance.width * 0.5) / UI.scaleFactor));
-      addChild(textInstance);
+      UITextInstance name = futura14.addTextInstance(nameString, 0f, 0f);
+      name.pixelsFromTopLeft((int)((-flag.localPosition.y + flag.height - name.height*0.15 + gap) / UI.scaleFactor), (int)((x - name.width * 0.5) / UI.scaleFactor));
+      addChild(name);
     }
 
     /// <summary>
-    /// Lays the members out in num columns of num2 rows. With num = 1, everything is one column. An
-    /// empty list never enters the loop, so num2 = 0 is never divided by.
+    /// Lays the members out in the given number of columns of rows members each. With columns = 1,
+    /// everything is one column. An empty list never enters the loop, so rows = 0 is never divided by.
     /// </summary>
     private void CreateLeagueList()
     {
       LeagueController league = LeagueController.instance;
       List<LeagueMemberDAO> list = league.CreateListSortedByRank();
-      int num = 1;
-      int num2 = list.Count / num;
-      float num3 = 5f;
-      float num4 = Screen.width / num - 2f * num3;
-      float num5 = 33f;
+      int columns = 1;
+      int rows = list.Count / columns;
+      float margin = 5f;
+      float columnWidth = Screen.width / columns - 2f * margin;
+      float rowHeight = 33f;
 
       Vector3 localPosition = actionButton.localPosition;
       // The table starts 33 units below the vertical centre of actionButton.
-      float num6 = (-localPosition.y + actionButton.height * 0.5f) / UI.scaleFactor + num5;
-      float num7 = num6;
+      float tableTop = (-localPosition.y + actionButton.height * 0.5f) / UI.scaleFactor + rowHeight;
+      float rowTop = tableTop;
 
-      float num8 = 15f;
-      float num9 = 45f;
-      float num10 = 25f;
+      float placeWidth = 15f;
+      float flagWidth = 45f;
+      float arrowWidth = 25f;
       // After the fixed gaps of 15 + 45 + 25, the rest of the row goes 55/25/20 to name, wins and
       // points. With 400 units, that gives 315 split into 173.25, 78.75 and 63.
-      float num11 = (num4 / UI.scaleFactor - num8 - num9 - num10) * 0.55f;
-      float num12 = (num4 / UI.scaleFactor - num8 - num9 - num10) * 0.25f;
-      float num13 = (num4 / UI.scaleFactor - num8 - num9 - num10) * 0.2f;
-      this.futura14.lineWrapWidth = num11;
+      float nameWidth = (columnWidth / UI.scaleFactor - placeWidth - flagWidth - arrowWidth) * 0.55f;
+      float winsWidth = (columnWidth / UI.scaleFactor - placeWidth - flagWidth - arrowWidth) * 0.25f;
+      this.futura14.lineWrapWidth = nameWidth;
       this.futura14.wrapMode = UITextLineWrapMode.MinimumLength;
       for (int i = 0; i < list.Count; i++)
       {
-        int num14 = i / num2;
-        int num15 = i % num2;
-        num7 = num6 + num15 * num5;
-        float x = ((float)num14 * num4 + (float)(num14 + 1) * num3) / UI.scaleFactor;
+        int column = i / rows;
+        int row = i % rows;
+        rowTop = tableTop + row * rowHeight;
+        float x = (column * columnWidth + (column + 1) * margin) / UI.scaleFactor;
         // The "Wins" and "Points" headers appear only above the first row of each column.
-        if (num15 == 0)
+        if (row == 0)
         {
-          UITextInstance textInstance = this.futura14.addTextInstance("Wins", 0f, 0f);
-          textInstance.pixelsFromTopLeft((int)(num7 - textInstance.height / UI.scaleFactor), (int)(x + num8 + num9 + num10 + num11));
-          addChild(textInstance);
-          UITextInstance textInstance2 = this.futura14.addTextInstance("Points", 0f, 0f);
-          textInstance2.pixelsFromTopLeft((int)(num7 - textInstance2.height / UI.scaleFactor), (int)(x + num8 + num9 + num11 + num10 + num12));
-          addChild(textInstance2);
+          UITextInstance winsHeader = this.futura14.addTextInstance("Wins", 0f, 0f);
+          winsHeader.pixelsFromTopLeft((int)(rowTop - winsHeader.height / UI.scaleFactor), (int)(x + placeWidth + flagWidth + arrowWidth + nameWidth));
+          addChild(winsHeader);
+          UITextInstance pointsHeader = this.futura14.addTextInstance("Points", 0f, 0f);
+          pointsHeader.pixelsFromTopLeft((int)(rowTop - pointsHeader.height / UI.scaleFactor), (int)(x + placeWidth + flagWidth + nameWidth + arrowWidth + winsWidth));
+          addChild(pointsHeader);
         }
         LeagueMemberDAO leagueMember = list[i];
-        UISprite sprite = this.sprites.addSprite("separator-line.png");
-        sprite.setSize(num4, sprite.height);
-        sprite.pixelsFromTopLeft((int)num7, (int)x);
-        ((UIAbstractContainer)this).addChild(sprite);
-        UITextInstance textInstance3 = this.futura14.addTextInstance((i + 1) + ".", 0f, 0f);
-        textInstance3.pixelsFromTopLeft((int)(num7 + (num5 * 0.5f) - textInstance3.height * 0.5 / UI.scaleFactor), (int)x);
-        addChild(textInstance3);
-        UISprite sprite2 = this.sprites.addSprite(GameConstants.Instance.FlagsFilenames[leagueMember.flag]);
-        Vector3 scale = sprite2.scale;
+        UISprite separator = this.sprites.addSprite("separator-line.png");
+        separator.setSize(columnWidth, separator.height);
+        separator.pixelsFromTopLeft((int)rowTop, (int)x);
+        addChild(separator);
+        UITextInstance place = this.futura14.addTextInstance((i + 1) + ".", 0f, 0f);
+        place.pixelsFromTopLeft((int)(rowTop + (rowHeight * 0.5f) - place.height * 0.5 / UI.scaleFactor), (int)x);
+        addChild(place);
+        UISprite flag = this.sprites.addSprite(GameConstants.Instance.FlagsFilenames[leagueMember.flag]);
+        Vector3 scale = flag.scale;
         scale.x = scale.y = 0.5f;
-        sprite2.scale = scale;
-        sprite2.pixelsFromTopLeft((int)(num7 + (num5 * 0.5f) - sprite2.height * 0.5 / UI.scaleFactor), (int)(x + num8));
-        ((UIAbstractContainer)this).addChild(sprite2);
+        flag.scale = scale;
+        flag.pixelsFromTopLeft((int)(rowTop + (rowHeight * 0.5f) - flag.height * 0.5 / UI.scaleFactor), (int)(x + placeWidth));
+        addChild(flag);
 
         // AI members show their difficulty as stars. The human shows the player's own rank.
         int numStars = 0;
@@ -455,43 +450,43 @@ public class LeagueLayer : LayerBase
           numStars = GGPlayerSettings.instance.Level();
         }
 
-        float starsY = -sprite2.localPosition.y + sprite2.height;
-        float starsX = sprite2.localPosition.x + sprite2.width;
+        float starsY = -flag.localPosition.y + flag.height;
+        float starsX = flag.localPosition.x + flag.width;
         for (int star = 0; star < numStars; ++star)
         {
           UISprite starSprite = this.sprites.addSprite("small-star.png");
           starSprite.pixelsFromTopLeft((int)((starsY - starSprite.height) / UI.scaleFactor), (int)((starsX + star * starSprite.width) / UI.scaleFactor));
-          ((UIAbstractContainer)this).addChild(starSprite);
+          addChild(starSprite);
         }
 
-        UITextInstance textInstance4 = this.futura14.addTextInstance(leagueMember.name, 0f, 0f);
-        textInstance4.pixelsFromTopLeft((int)(num7 + (num5 * 0.5f) - textInstance4.height * 0.5 / UI.scaleFactor), (int)(x + num8 + num9));
-        addChild(textInstance4);
-        int num16 = league.RankForMember(leagueMember);
+        UITextInstance name = this.futura14.addTextInstance(leagueMember.name, 0f, 0f);
+        name.pixelsFromTopLeft((int)(rowTop + (rowHeight * 0.5f) - name.height * 0.5 / UI.scaleFactor), (int)(x + placeWidth + flagWidth));
+        addChild(name);
+        int rank = league.RankForMember(leagueMember);
         int oldRank = leagueMember.prevRank;
         string filename = null;
         // A lower rank number is a better place. A rank number above prevRank means the member
         // dropped, so a down arrow is shown. An unchanged rank shows no arrow.
-        if (oldRank < num16)
+        if (oldRank < rank)
         {
           filename = "down-arrow.png";
         }
-        else if (oldRank > num16)
+        else if (oldRank > rank)
         {
           filename = "up-arrow.png";
         }
         if (filename != null)
         {
-          UISprite sprite3 = this.sprites.addSprite(filename);
-          sprite3.pixelsFromTopLeft((int)(num7 + (num5 * 0.5f) - sprite3.height * 0.5 / UI.scaleFactor), (int)(x + num8 + num9 + num11));
-          ((UIAbstractContainer)this).addChild(sprite3);
+          UISprite arrow = this.sprites.addSprite(filename);
+          arrow.pixelsFromTopLeft((int)(rowTop + (rowHeight * 0.5f) - arrow.height * 0.5 / UI.scaleFactor), (int)(x + placeWidth + flagWidth + nameWidth));
+          addChild(arrow);
         }
-        UITextInstance textInstance5 = this.futura14.addTextInstance(leagueMember.wins.ToString(), 0f, 0f);
-        textInstance5.pixelsFromTopLeft((int)(num7 + (num5 * 0.5f) - textInstance5.height * 0.5 / UI.scaleFactor), (int)(x + num8 + num9 + num11 + num10));
-        addChild(textInstance5);
-        UITextInstance textInstance6 = this.futura14.addTextInstance(leagueMember.points.ToString(), 0f, 0f);
-        textInstance6.pixelsFromTopLeft((int)(num7 + (num5 * 0.5f) - textInstance6.height * 0.5 / UI.scaleFactor), (int)(x + num8 + num9 + num11 + num10 + num12));
-        addChild(textInstance6);
+        UITextInstance wins = this.futura14.addTextInstance(leagueMember.wins.ToString(), 0f, 0f);
+        wins.pixelsFromTopLeft((int)(rowTop + (rowHeight * 0.5f) - wins.height * 0.5 / UI.scaleFactor), (int)(x + placeWidth + flagWidth + nameWidth + arrowWidth));
+        addChild(wins);
+        UITextInstance points = this.futura14.addTextInstance(leagueMember.points.ToString(), 0f, 0f);
+        points.pixelsFromTopLeft((int)(rowTop + (rowHeight * 0.5f) - points.height * 0.5 / UI.scaleFactor), (int)(x + placeWidth + flagWidth + nameWidth + arrowWidth + winsWidth));
+        addChild(points);
       }
     }
     #endregion
