@@ -133,10 +133,10 @@ public class MatchController : MonoBehaviour {
             public void setBocceInfo(List<SinglePlayerBocceConfig.BoccePartInfo> info){
                 Debug.Log(info.Count);
                 this.bocceInfo = new List<SinglePlayerBocceConfig.BoccePartInfo> ();
-                foreach(var i in info){
+                foreach(var part in info){
                     var pInf= new SinglePlayerBocceConfig.BoccePartInfo();
-                    pInf.lookIndex = i.lookIndex;
-                    pInf.type = i.type;
+                    pInf.lookIndex = part.lookIndex;
+                    pInf.type = part.type;
                     bocceInfo.Add(pInf);
                 }
             }
@@ -414,32 +414,32 @@ public class MatchController : MonoBehaviour {
     /// </summary>
     int NextPlayerTag(){
         BallBase closestBall = BallClosestToJack();
-        int playerTag = 0;
+        int ballsThrown = 0;
         
         // No active ball is in play yet (or all were lost), so the active player keeps throwing
         // until it has used 4.
         if(closestBall == null) {
             for (int i = 0; i < thrown.Count; i++) {
                 if(thrown[i].PlayerTag == InitParameters.activePlayerTag) {
-                    playerTag ++;
+                    ballsThrown ++;
                 }
             }
             
-            if (playerTag > 3) { //magic number 3: 3+1=4 numOfBallsInFrame
+            if (ballsThrown > 3) { //magic number 3: 3+1=4 frameBallsCount
                 return OtherPlayerTag(InitParameters.activePlayerTag);
             }
             return InitParameters.activePlayerTag;
         }
 
         int nextPlayerTag = OtherPlayerTag(closestBall.PlayerTag);
-        playerTag = 0;
+        ballsThrown = 0;
         for (int i = 0; i < thrown.Count; i++) {
             if(thrown[i].PlayerTag == OtherPlayerTag(closestBall.PlayerTag)) {
-                playerTag ++;
+                ballsThrown ++;
             }
         }
 
-        if (playerTag > 3) {    //magic number 3: 3+1=4 numOfBallsInFrame
+        if (ballsThrown > 3) {    //magic number 3: 3+1=4 frameBallsCount
             nextPlayerTag = closestBall.PlayerTag;
         }
         
@@ -656,10 +656,10 @@ public class MatchController : MonoBehaviour {
                 int points = CalculatePointsForFrame();
                 // True when side 0 wins the frame. Cheers play only for that side; clapping plays
                 // either way.
-                bool playerTag = (ballClosest != null ? ballClosest.PlayerTag : InitParameters.activePlayerTag) == 0;
+                bool sideZeroWins = (ballClosest != null ? ballClosest.PlayerTag : InitParameters.activePlayerTag) == 0;
 
                 PlaySound(clapping);
-                if(playerTag){
+                if(sideZeroWins){
                     if(points > 2){
                         PlaySound(cheerHard);
                     } else if(points > 1){
@@ -924,7 +924,7 @@ public class MatchController : MonoBehaviour {
         return (GGPlayerSettings.instance.CanUseRate() && playerScores[0] > playerScores[1]);
     }
 
-    protected void UpdateAchivement(MultiplayerGameDone.GameParams p, bool isPlayerWinner, int coins){
+    protected void UpdateAchivement(MultiplayerGameDone.GameParams doneParams, bool isPlayerWinner, int coins){
         var achiv = GGStoryAchivementsController.instance.activeAchivement;
         if(achiv != null) {
             Debug.Log("Active Achivement " + achiv.name + " player won " + isPlayerWinner + " coins " + coins);
@@ -936,7 +936,7 @@ public class MatchController : MonoBehaviour {
             });
             var nextProg = achiv.progress;
             Debug.Log("Prev progress " + prevProg + " next progress " + nextProg);
-            p.SetMissionProgress(achiv.name, prevProg, nextProg);
+            doneParams.SetMissionProgress(achiv.name, prevProg, nextProg);
         }
     }
 
@@ -961,27 +961,26 @@ public class MatchController : MonoBehaviour {
 
         // Player 1 counts as the winner on equal scores.
         bool playerWon = score1 >= score2;
-        LeagueController l = LeagueController.instance;
-        GGPlayerSettings p = GGPlayerSettings.instance;
+        LeagueController league = LeagueController.instance;
+        GGPlayerSettings playerSettings = GGPlayerSettings.instance;
 
         if(InitParameters.gameMode == GameMode.GameModeLeague){
-            p.Model.leagueGamesPlayed ++;
+            playerSettings.Model.leagueGamesPlayed ++;
         }else{
-            p.Model.arcadeGamesPlayed ++;
+            playerSettings.Model.arcadeGamesPlayed ++;
         }
-        p.Save();
+        playerSettings.Save();
 
-        int numGamesPlayed = p.Model.leagueGamesPlayed + p.Model.arcadeGamesPlayed;
         {
 
-            bool leagueOver = InitParameters.gameMode == GameMode.GameModeLeague && l.isLeagueOver();
+            bool leagueOver = InitParameters.gameMode == GameMode.GameModeLeague && league.isLeagueOver();
 
             //new score formula,
             float deltaScore = playerWon ? SinglePlayerRewards.instance.ScoreLookUp(InitParameters.gameMode) : 0;
             int deltaCoins = playerWon ? SinglePlayerRewards.instance.CoinsLookUp(InitParameters.gameMode) : 0;
 
-            if((InitParameters.gameMode == GameMode.GameModeLeague && p.Model.leagueGamesPlayed == 1) || 
-                  (InitParameters.gameMode == GameMode.GameModeArcade && p.Model.arcadeGamesPlayed == 1)){
+            if((InitParameters.gameMode == GameMode.GameModeLeague && playerSettings.Model.leagueGamesPlayed == 1) || 
+                  (InitParameters.gameMode == GameMode.GameModeArcade && playerSettings.Model.arcadeGamesPlayed == 1)){
                 deltaScore = SinglePlayerRewards.instance.ScoreLookUp(InitParameters.gameMode);
                 deltaCoins += SinglePlayerRewards.instance.CoinsLookUp(InitParameters.gameMode);
             }
@@ -990,15 +989,15 @@ public class MatchController : MonoBehaviour {
 
             // Checked in this order, so a finished league title wins over "You Won!".
             if(leagueOver) {
-                int ranking = l.RankForMember(l.HumanPlayer());
+                int ranking = league.RankForMember(league.HumanPlayer());
                 title = "Tournament Completed! Ranking: " + (ranking + 1) + " Place";
-                Analytics.instance.ReportLeagueFinish(ranking, l);   
+                Analytics.instance.ReportLeagueFinish(ranking, league);   
             } else if(playerWon && InitParameters.gameMode != GameMode.GameModePassToPlay) {
                 title = "You Won!";
-            } else if(InitParameters.gameMode == GameMode.GameModeLeague && p.Model.leagueGamesPlayed == 1) {
+            } else if(InitParameters.gameMode == GameMode.GameModeLeague && playerSettings.Model.leagueGamesPlayed == 1) {
              
                title = "First League Game Complete!";
-            } else if(InitParameters.gameMode == GameMode.GameModeArcade && p.Model.arcadeGamesPlayed == 1) {
+            } else if(InitParameters.gameMode == GameMode.GameModeArcade && playerSettings.Model.arcadeGamesPlayed == 1) {
 
                 title = "First Arcade Game Complete!";
             }else if(InitParameters.gameMode == GameMode.GameModePassToPlay){
@@ -1010,45 +1009,44 @@ public class MatchController : MonoBehaviour {
             ReportGameEnd();
 
 
-            var p1 = MultiplayerGameDone.GameParams.FromMatch(this).SetWinnings(deltaCoins).HidePlayerStars();
+            var doneParams = MultiplayerGameDone.GameParams.FromMatch(this).SetWinnings(deltaCoins).HidePlayerStars();
             ui.DisableRematchButtons();
 
-            UpdateAchivement(p1, playerWon, deltaCoins);
+            UpdateAchivement(doneParams, playerWon, deltaCoins);
 
             if(deltaScore > 0) {
 
-                float prevProg = p.LevelProgress();
-                int prevLevel = p.Level();
+                float prevProg = playerSettings.LevelProgress();
+                int prevLevel = playerSettings.Level();
 
-                string prevLevelName = p.LevelName();
+                string prevLevelName = playerSettings.LevelName();
 
-                p.Model.gamesWon += deltaScore;
-                p.walletManager.AddCurrency(CurrencyType.coins, deltaCoins);
-                p.Save();
+                playerSettings.Model.gamesWon += deltaScore;
+                playerSettings.walletManager.AddCurrency(CurrencyType.coins, deltaCoins);
+                playerSettings.Save();
 
-                if(prevLevel < p.Level()) {
+                if(prevLevel < playerSettings.Level()) {
                     Analytics.instance.PlayerReachedNewLevel();
                 } 
-                float newProg = p.LevelProgress();
-                string newLevelName = p.LevelName();
+                float newProg = playerSettings.LevelProgress();
+                string newLevelName = playerSettings.LevelName();
 
-                ui.gameDone.ShowAnim(p1
+                ui.gameDone.ShowAnim(doneParams
                     .SetLevelNames(prevLevelName, newLevelName)
                     .SetLevels(prevProg, newProg)
                     .SetDelegate(delegate { Debug.Log("Done");
                         OnGameWonComplete();
                 }));
                 Debug.Log("score report");
-                GameNetwork.instance.reportScore(p.Model.score);
+                GameNetwork.instance.reportScore(playerSettings.Model.score);
             }else if(InitParameters.gameMode == GameMode.GameModePassToPlay){
                 
 
-                int lvl = p.Level();
-                float prevProg = p.LevelProgress();
+                float prevProg = playerSettings.LevelProgress();
                 float newProg = prevProg;
-                string sameName = p.LevelName();
+                string sameName = playerSettings.LevelName();
 
-                ui.gameDone.ShowAnim(p1
+                ui.gameDone.ShowAnim(doneParams
                     .SetLevelNames(sameName, sameName)
                     .SetLevels(prevProg, newProg)
                     .SetDelegate(delegate { Debug.Log("Done");

@@ -101,8 +101,7 @@ public class MultiplayerMatchController: MatchController, DisconnectHandlerDeleg
 		// Player 1 is always the local human and player 2 the remote peer in this controller.
 		humanPlayer= (HumanPlayer)player1;
 		remotePlayer= (RemotePlayer)player2;
-		var deserializer = new StandardDeserializer();
-		standardDeserializer = deserializer;
+		standardDeserializer = new StandardDeserializer();
 		net= GGNetwork.instance;
 		boardState=new MBoardState();
 		boardState.Init();
@@ -373,17 +372,11 @@ public class MultiplayerMatchController: MatchController, DisconnectHandlerDeleg
 
 		int playerCoins = 0;
 		float playerScore = 0;
-		string laurelText = string.Empty;
 		
 		if (playerWon)
 		{
 			playerCoins = MultiplayerRooms.instance.FindRoomByType(InitParameters.multiplayerParams.roomType).prize;
 			playerScore = MultiplayerRooms.instance.FindRoomByType(InitParameters.multiplayerParams.roomType).score;
-			laurelText = "You Won!";
-		}
-		else
-		{
-			laurelText = "You Lost";
 		}
 
 		Debug.Log ("Coins val " + playerCoins);
