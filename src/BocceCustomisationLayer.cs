@@ -142,7 +142,6 @@ public class BocceCustomisationLayer : UILayer {
 	}
 
 	void OnBuyBocce(){
-		GGPlayerSettings player = GGPlayerSettings.instance;
 		CurrentBocceInfo  info = GetCurrentBocceInfo();
 		string priceText = string.Empty;
 		// Only the currencies the player lacks are listed, and each shows the full price, not the
@@ -211,7 +210,6 @@ public class BocceCustomisationLayer : UILayer {
 	}
 
 	public void OnExit(){
-		GGPlayerSettings player = GGPlayerSettings.instance;
 		
 		if (GetCurrentBocceInfo().isCostingMoney) {			
 			UIDialog.instance.ShowYesNo ("You bocce ball will be lost!", "If you exit your bocce ball will be lost! Buy this bocce ball?", "Buy", "Exit", delegate(bool success) 

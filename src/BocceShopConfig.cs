@@ -65,8 +65,7 @@ public class BocceShopConfig : ScriptableObjectSingleton<BocceShopConfig> {
 		}
 
 		public void Use() {
-			GGPlayerSettings settings = GGPlayerSettings.instance;
-			settings.SetUsedItem(GGPlayerSettings.UsedItemType.BocceBall, id);
+			GGPlayerSettings.instance.SetUsedItem(GGPlayerSettings.UsedItemType.BocceBall, id);
 		}
 
 		/// <summary>
@@ -91,11 +90,11 @@ public class BocceShopConfig : ScriptableObjectSingleton<BocceShopConfig> {
 		}
 
 		public float VisualPerformance(PerformanceCategory category) {
-			float f = this.Performance(category);
+			float value = this.Performance(category);
 			PerformanceRange range = config.GetPerformanceRange(category);
 			// Example: with min 2 and max 6, a value of 5 gives 0.75; values outside the range
 			// clamp to 0 or 1, and min equal to max gives 0.
-			return range.InverseLerp(f);
+			return range.InverseLerp(value);
 		}
 	}
 
@@ -166,11 +165,11 @@ public class BocceShopConfig : ScriptableObjectSingleton<BocceShopConfig> {
 		}
 
 		if (lastUsedOldShop != null) {
-			GGPlayerSettings s = GGPlayerSettings.instance;
-			s.SetUsedItem(GGPlayerSettings.UsedItemType.BocceBall, lastUsedOldShop.id);
+			GGPlayerSettings settings = GGPlayerSettings.instance;
+			settings.SetUsedItem(GGPlayerSettings.UsedItemType.BocceBall, lastUsedOldShop.id);
 			// Resetting the older shop's active index to 0 makes the carry-over of the selection
 			// happen only once.
-			s.SaveBocceProperty(0, BoccePropertyType.BocceBall);
+			settings.SaveBocceProperty(0, BoccePropertyType.BocceBall);
 		}
 	}
 

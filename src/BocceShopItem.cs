@@ -81,8 +81,7 @@ public class BocceShopItem : MonoBehaviour {
 			bocce.Use();
 			shopTab.Refresh();
 		} else {
-			GGPlayerSettings settings = GGPlayerSettings.instance;
-			WalletManager walletManager = settings.walletManager;
+			WalletManager walletManager = GGPlayerSettings.instance.walletManager;
 			if (!walletManager.CanBuyItemWithPrice(bocce.price)) {
 				CurrencyPurchaseLayer purchaseLayer = NavigationManager.instance.GetObject<CurrencyPurchaseLayer>();
 				// Too little currency opens the purchase screen for that currency; nothing is

@@ -64,9 +64,9 @@ public class BocceShopTab : MonoBehaviour {
 
 		if (shopItems.Count > 0 && scrollToTop) {
 			// Aligns to the first item even if it is hidden because the list came back empty.
-			var gearItem = shopItems[0];
+			var firstItem = shopItems[0];
 			StopAllCoroutines();
-			StartCoroutine(UITools.DoAlignToTopOnScroll(gearItem.GetComponent<UIWidget>(), scroll, 0, UITools.AlignSide.Top));
+			StartCoroutine(UITools.DoAlignToTopOnScroll(firstItem.GetComponent<UIWidget>(), scroll, 0, UITools.AlignSide.Top));
 		}
 	}
 

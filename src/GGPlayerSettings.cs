@@ -52,7 +52,7 @@ public class GGPlayerSettings {
 		public int prize;
 	}
 
-	// Rule: level 1 needs LevelStep score, and each next level LevelStep more than the last.
+	// Rule: level 2 needs LevelStep score, and each next level LevelStep more than the last.
 	const float LevelStep = 10;
 	static readonly string[] levelNames = { "Rookie", "Amateur", "Club Player", "Pro", "Master", "Champion" };
 	// Coins by streak day; the last one repeats.

@@ -73,11 +73,11 @@ public class LeagueController
             if (i != flag) flags.Add(i);
         }
         foreach (int difficulty in difficulties) {
-            int n = UnityEngine.Random.Range(0, names.Count);
-            int f = UnityEngine.Random.Range(0, flags.Count);
-            list.Add(new LeagueMemberDAO { name = names[n], flag = flags[f], difficulty = difficulty });
-            names.RemoveAt(n);
-            flags.RemoveAt(f);
+            int nameIndex = UnityEngine.Random.Range(0, names.Count);
+            int flagIndex = UnityEngine.Random.Range(0, flags.Count);
+            list.Add(new LeagueMemberDAO { name = names[nameIndex], flag = flags[flagIndex], difficulty = difficulty });
+            names.RemoveAt(nameIndex);
+            flags.RemoveAt(flagIndex);
         }
         return list;
     }

@@ -73,9 +73,9 @@ public class Menu : MonoBehaviour {
 	}
 
 	private void Start() {
-		sprites = GameObject.Find("UIToolkit-Sprites").GetComponent<UIToolkit>() as UIToolkit;
-		sprites2 = GameObject.Find("UIToolkit-Sprites2").GetComponent<UIToolkit>() as UIToolkit;
-		fonts = GameObject.Find("UIToolkit-Fonts").GetComponent<UIToolkit>() as UIToolkit;
+		sprites = GameObject.Find("UIToolkit-Sprites").GetComponent<UIToolkit>();
+		sprites2 = GameObject.Find("UIToolkit-Sprites2").GetComponent<UIToolkit>();
+		fonts = GameObject.Find("UIToolkit-Fonts").GetComponent<UIToolkit>();
 		futura14 = new UIText(fonts, "futura-14", "futura-14.png");
         futura19 = new UIText(fonts, "futura-19", "futura-19.png");
 		
@@ -558,7 +558,6 @@ public class Menu : MonoBehaviour {
 	}
 
     private UIButton CreateScaleButton(string filename) {
-        UIButton button = UIButton.create(sprites, filename, filename, 0, 0);
-        return button;
+        return UIButton.create(sprites, filename, filename, 0, 0);
     }
 }

@@ -39,30 +39,30 @@ public class MultiplayerGameDone : MonoBehaviour
     public LeaderboardPositionDisplay display1, display2;
     public GameObject notCountingInLeaderboardsWarning;
 
-    GameParams p;
+    GameParams gameParams;
 
     void SetLabel(string child, string text)
     {
         UITools.ChangeChildText(this, child, text);
     }
 
-    public void ShowAnim(GameParams p)
+    public void ShowAnim(GameParams gameParams)
     {
-        this.p = p;
+        this.gameParams = gameParams;
         gameObject.SetActive(true);
-        SetLabel("Winner", p.winner + " wins!");
-        SetLabel("FinalScore", p.score1 + " : " + p.score2);
-        SetLabel("Coins", "Coins won: " + p.coins);
-        SetLabel("Level", p.prevLevelName + " " + Mathf.RoundToInt(p.prevLevel * 100) + "% -> " + p.newLevelName + " " + Mathf.RoundToInt(p.newLevel * 100) + "%");
-        SetLabel("PlayerLevels", p.showPlayerLevels ? "Level " + p.playerLevel + " vs " + p.opponentLevel : null);
-        SetLabel("Mission", p.missionName != null ? "Mission: " + p.missionName + " " + p.missionPrev + " -> " + p.missionNext : null);
+        SetLabel("Winner", gameParams.winner + " wins!");
+        SetLabel("FinalScore", gameParams.score1 + " : " + gameParams.score2);
+        SetLabel("Coins", "Coins won: " + gameParams.coins);
+        SetLabel("Level", gameParams.prevLevelName + " " + Mathf.RoundToInt(gameParams.prevLevel * 100) + "% -> " + gameParams.newLevelName + " " + Mathf.RoundToInt(gameParams.newLevel * 100) + "%");
+        SetLabel("PlayerLevels", gameParams.showPlayerLevels ? "Level " + gameParams.playerLevel + " vs " + gameParams.opponentLevel : null);
+        SetLabel("Mission", gameParams.missionName != null ? "Mission: " + gameParams.missionName + " " + gameParams.missionPrev + " -> " + gameParams.missionNext : null);
     }
 
     // Calls the delegate once.
     public void OnContinue()
     {
-        Action done = p.onDone;
-        p.onDone = null;
+        Action done = gameParams.onDone;
+        gameParams.onDone = null;
         if (done != null) done();
     }
 }

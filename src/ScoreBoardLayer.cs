@@ -59,50 +59,49 @@ public class ScoreBoardLayer : LayerBase
 
         // The right light column starts one light width plus two side paddings in from the right
         // edge.
-        float xx = Screen.width - 2 * side_padding - info.sourceSize.x;
+        float rightLightsX = Screen.width - 2 * side_padding - info.sourceSize.x;
 
 		// The right player's balls run right to left from the screen edge.
 		height = AddBalls(Screen.width - side_padding, -flag2Sprite.localPosition.y + flag2Sprite.height, col2, 4, false);
 
-        AddLights(xx, -flag2Sprite.localPosition.y + flag2Sprite.height + height, col2);
+        AddLights(rightLightsX, -flag2Sprite.localPosition.y + flag2Sprite.height + height, col2);
 
         endUpdates();
     }
 
 	private float AddBalls(float startx, float topy, Color col, int numberOfBalls, bool leftToRight) {
-		float scaleFactor = 0.5f;
+		float ballScale = 0.5f;
 		UITextureInfo info = sprites2.textureInfoForFilename("ball-bck.png");
 		float padding = info.sourceSize.x * 0.1f;
-		float width = (padding + info.sourceSize.x * scaleFactor) * numberOfBalls;
 		
-		List<UISprite> plarr = new List<UISprite>();
+		List<UISprite> playerBalls = new List<UISprite>();
 
 		float ballx = startx;
 		// Going right to left, the first ball moves left by its scaled width so that its right
 		// edge sits at startx.
 		if (!leftToRight)
-			ballx -= info.sourceSize.x * scaleFactor;
+			ballx -= info.sourceSize.x * ballScale;
 				
 		for (int i = 0; i < numberOfBalls; i++)
 		{
-			UISprite point = sprites2.addSprite("ball-bck.png", 0, 0);
-			point.pixelsFromTopLeft((int)((topy + padding) / UI.scaleFactor), (int)(ballx / UI.scaleFactor));
-			point.color = col;
-			point.localScale = new Vector3(scaleFactor, scaleFactor, point.localScale.z);
-			addChild(point);
+			UISprite ball = sprites2.addSprite("ball-bck.png", 0, 0);
+			ball.pixelsFromTopLeft((int)((topy + padding) / UI.scaleFactor), (int)(ballx / UI.scaleFactor));
+			ball.color = col;
+			ball.localScale = new Vector3(ballScale, ballScale, ball.localScale.z);
+			addChild(ball);
 			if (leftToRight) {
-				ballx += point.width + padding;
+				ballx += ball.width + padding;
 			} 
 			else {
-				ballx -= point.width + padding;
+				ballx -= ball.width + padding;
 			}
-			plarr.Add(point);
+			playerBalls.Add(ball);
 		}
-		this.balls.Add(plarr);
+		this.balls.Add(playerBalls);
 
 
 		// Returns the scaled ball height so the lights can start below the row.
-		return info.sourceSize.y * scaleFactor;
+		return info.sourceSize.y * ballScale;
 	}
 
 	/// <summary>
@@ -130,13 +129,12 @@ public class ScoreBoardLayer : LayerBase
         // lampy starts at the lowest light, and each later light rises by its height plus padding,
         // so index 0 is at the bottom. For example, 5 points with 20-unit lights and padding 4
         // give topy + 100 + 12.
-        float height = topy + numberOfLevels * info.sourceSize.y + (numberOfLevels - 2) * padding;
-        float lampy = height;
+        float lampy = topy + numberOfLevels * info.sourceSize.y + (numberOfLevels - 2) * padding;
 
         // Lamps start fully transparent, and only SetScores makes them visible.
         col.a = 0;
 
-        var plarr = new List<ScoreLight>();
+        var playerLights = new List<ScoreLight>();
 
         for (int j = 0; j < numberOfLevels; j++)
         {
@@ -150,11 +148,11 @@ public class ScoreBoardLayer : LayerBase
             lamp.centerize();
             addChild(lamp);
 
-            plarr.Add(new ScoreLight(point, lamp));
+            playerLights.Add(new ScoreLight(point, lamp));
 
             lampy -= point.height + padding;
         }
-        scores.Add(plarr);        
+        scores.Add(playerLights);        
     }
 
     /// <summary>
@@ -168,20 +166,20 @@ public class ScoreBoardLayer : LayerBase
             return;
         var lightsGroup = scores[index];
 
-        for (int x = 0; x < lightsGroup.Count; x++)
+        for (int i = 0; i < lightsGroup.Count; i++)
         {
-            var scoreLight = lightsGroup[x];
+            var scoreLight = lightsGroup[i];
             var lamp = scoreLight.light;
 
             var color = lamp.color;
             var scale = lamp.scale;
 
-            if (x < score)
+            if (i < score)
             {
                 color.a = 1;
                 scale.x = scale.y = 1.0f;
             }
-            else if (x < potentialScore)
+            else if (i < potentialScore)
             {
                 color.a = 1;
                 scale.x = scale.y = 0.5f;

@@ -17,28 +17,28 @@ public class SelectCountryLayer : LayerBase
         UITextureInfo backInfo    = messageToolkit.textureInfoForFilename("back-arrow.png");
         // Every flag is laid out at the size of the first, so the array must not be empty.
         UITextureInfo flagInfo    = toolkit.textureInfoForFilename(flagSpriteFilenames[0]);
-        UISprite labelHeight      = messageToolkit.addSprite(messageFilename, 0, 0);
+        UISprite label      = messageToolkit.addSprite(messageFilename, 0, 0);
 
-        float pixelToYUnits = 1.0f / UI.scaleFactor;
+        float pixelsToUnits = 1.0f / UI.scaleFactor;
 
        float flagWidth = flagInfo.frame.width ;
        float flagHeight = flagInfo.frame.height ;
 
        Debug.Log(flagWidth);
-       float yy = Screen.height - (backInfo.sourceSize.y) - (60 * UI.scaleFactor) - labelHeight.height;
+       float availableHeight = Screen.height - (backInfo.sourceSize.y) - (60 * UI.scaleFactor) - label.height;
        int numberOfFlagsInRow = 3;
        // For example, 10 flags in rows of 3 give 4 rows.
        int numberOfFlagRows = Mathf.CeilToInt(flagSpriteFilenames.Length / (float)numberOfFlagsInRow);
 
-       int x = 0;
-       int y = 0;
+       int column = 0;
+       int row = 0;
        int tag = 0;
 
        Debug.Log(Screen.width);
        float padding = flagWidth * 0.1f;
        float width = (Screen.width - (numberOfFlagsInRow + 1) * padding) /  numberOfFlagsInRow;
        // Dividing by rows + 1 leaves room for the label above the grid.
-       float height = (yy - (numberOfFlagRows + 1) * padding) / (numberOfFlagRows + 1);
+       float height = (availableHeight - (numberOfFlagRows + 1) * padding) / (numberOfFlagRows + 1);
 
        // The scale never exceeds 1 and is held down by whichever of width or height is tighter.
        float scale = Mathf.Min(1.0f, width / flagWidth);
@@ -53,8 +53,8 @@ public class SelectCountryLayer : LayerBase
        float left = (this.width - blockWidth) / 2 + padding;
        float top = Screen.height - (numberOfFlagRows+1) * (flagHeight + padding) - backInfo.sourceSize.y;
 
-       float xx = left;
-       float yyyy = top;
+       float buttonX = left;
+       float buttonY = top;
 
         foreach (string flag in flagSpriteFilenames) {
 
@@ -67,17 +67,17 @@ public class SelectCountryLayer : LayerBase
 			};
 
 			button.localScale = new Vector3(scale, scale, button.localScale.z);
-			button.pixelsFromTopLeft((int)(yyyy * pixelToYUnits), (int)(xx * pixelToYUnits), UIyAnchor.Top, UIxAnchor.Left);
+			button.pixelsFromTopLeft((int)(buttonY * pixelsToUnits), (int)(buttonX * pixelsToUnits), UIyAnchor.Top, UIxAnchor.Left);
             
 			tag++;
 
             // Works out the position of the next button after tag++. For example, tag 4 gives row
             // 1, column 1.
-            y = tag / numberOfFlagsInRow;
-            x = tag % numberOfFlagsInRow;
+            row = tag / numberOfFlagsInRow;
+            column = tag % numberOfFlagsInRow;
 
-            xx = left + x * (flagWidth + padding);
-            yyyy = top + y * (flagHeight + padding); ;
+            buttonX = left + column * (flagWidth + padding);
+            buttonY = top + row * (flagHeight + padding);
 
             addChild(button);
         }
@@ -86,8 +86,8 @@ public class SelectCountryLayer : LayerBase
         
         // Multiplying and dividing by the scale factor cancel, so the label sits 60 units from the
         // top.
-        labelHeight.pixelsFromTopLeft((int)((60 * UI.scaleFactor) / UI.scaleFactor), (int)padding, UIyAnchor.Top, UIxAnchor.Left);
-        addChild(labelHeight);
+        label.pixelsFromTopLeft((int)((60 * UI.scaleFactor) / UI.scaleFactor), (int)padding, UIyAnchor.Top, UIxAnchor.Left);
+        addChild(label);
 
         backBtn.onTouchUpInside += delegate(UIButton a) {
 

@@ -14,9 +14,9 @@ public class TournamentMenu : MonoBehaviour {
 			Application.LoadLevel("MenuScene");
 			return;
 		}
-		UIToolkit sprites = GameObject.Find("UIToolkit-Sprites").GetComponent<UIToolkit>() as UIToolkit;
-		UIToolkit sprites2 = GameObject.Find("UIToolkit-Sprites2").GetComponent<UIToolkit>() as UIToolkit;
-		UIToolkit fonts = GameObject.Find("UIToolkit-Fonts").GetComponent<UIToolkit>() as UIToolkit;
+		UIToolkit sprites = GameObject.Find("UIToolkit-Sprites").GetComponent<UIToolkit>();
+		UIToolkit sprites2 = GameObject.Find("UIToolkit-Sprites2").GetComponent<UIToolkit>();
+		UIToolkit fonts = GameObject.Find("UIToolkit-Fonts").GetComponent<UIToolkit>();
 
 		sprites2.addSprite("menu-background.png", 0, 0, 6);
 
@@ -39,7 +39,7 @@ public class TournamentLayer : LayerBase
 		UIText futura14 = new UIText(fonts, "futura-14", "futura-14.png");
 		Tournament tournament = TournamentController.instance.tournament;
 
-		((UIAbstractContainer)this).beginUpdates();
+		beginUpdates();
 
 		float x = Screen.width * 0.5f;
 		float y = Screen.height * 0.2f;
@@ -57,7 +57,7 @@ public class TournamentLayer : LayerBase
 			AddText(futura14, human.name, x - 120, y + 120);
 			UISprite vs = sprites.addSprite("vs-string.png");
 			vs.pixelsFromTopLeft((int)((y + 80 - vs.height * 0.5f) / UI.scaleFactor), (int)((x - vs.width * 0.5f) / UI.scaleFactor));
-			((UIAbstractContainer)this).addChild(vs);
+			addChild(vs);
 			AddFlag(sprites, opponent.flag, x + 120, y + 80);
 			AddText(futura14, "Next opponent: " + opponent.name, x + 120, y + 120);
 
@@ -72,12 +72,12 @@ public class TournamentLayer : LayerBase
 				@params.SetTournament(tournament);
 				ScreenNavigation.instance.LoadMatch(@params);
 			};
-			((UIAbstractContainer)this).addChild((UISprite) play);
+			addChild(play);
 		}
 
 		AddBackButton(sprites2, delegate() { onBack(); });
 
-		((UIAbstractContainer)this).endUpdates();
+		endUpdates();
 	}
 
 	/// <summary>
@@ -94,6 +94,6 @@ public class TournamentLayer : LayerBase
 	{
 		UISprite sprite = sprites.addSprite(GameConstants.Instance.FlagsFilenames[flag]);
 		sprite.pixelsFromTopLeft((int)((y - sprite.height * 0.5f) / UI.scaleFactor), (int)((x - sprite.width * 0.5f) / UI.scaleFactor));
-		((UIAbstractContainer)this).addChild(sprite);
+		addChild(sprite);
 	}
 }

@@ -75,9 +75,8 @@ public class UIBocceBall : MonoBehaviour {
 
 		// Depth follows list order so later layers draw on top; extra sprites in the list also get
 		// depths.
-		var list = sprites;
-		for (int i = 0; i < list.Count; i++) {
-			UISprite item = list[i];
+		for (int i = 0; i < sprites.Count; i++) {
+			UISprite item = sprites[i];
 			item.depth = widget.depth + i;
 		}
 	}
@@ -89,7 +88,6 @@ public class UIBocceBall : MonoBehaviour {
 	}
 
 	private int GetNextSprite(int index, out UISprite sprite) {
-		UISprite widget = GetComponent<UISprite>();
 		if (index >= sprites.Count) {
 			var newSprite = NGUITools.AddChild(gameObject, spritePrefab.gameObject).GetComponent<UISprite>();
 			sprites.Add(newSprite);
