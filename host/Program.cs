@@ -1,4 +1,4 @@
-// The example that does the Unity player's part: loads a scene, runs frames and passes a person's typed input on.
+// The host that does the Unity player's part: loads a scene, runs frames and passes a person's typed input on.
 using System;
 using System.Globalization;
 using System.Linq;

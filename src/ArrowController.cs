@@ -75,14 +75,12 @@ public class ArrowController : MonoBehaviour {
     }
 
 	void Awake() {
-        float length = 0;
         // This local shadows the bocce field. Only its lineLength is used here.
         BocceShopConfig.BocceConfig bocce = ScriptableObjectSingleton<BocceShopConfig>.instance.GetUsedBocce();
-        length = bocce.lineLength;
-        pointerScale = length;
+        pointerScale = bocce.lineLength;
 		myTransform = transform;
-		head = transform.Find("ArrowHead").transform;
-		body = transform.Find("ArrowBody").transform;
+		head = transform.Find("ArrowHead");
+		body = transform.Find("ArrowBody");
         // Uses the body's scene z scale, before PointTo resizes it.
         myTransform.position += new Vector3(0, 0, body.localScale.z * 0.5f);
         origin = myTransform.position;

@@ -53,14 +53,14 @@ public class BallBase : MonoBehaviour
 
 	protected void ThrowBall(Vector3 velocity)
 	{
-		StartCoroutine(DoTrowBall(velocity));
+		StartCoroutine(DoThrowBall(velocity));
 	}
 
 	public void SetBallColor(Color col) {
         modelRenderer.material.color = col;
 	}
 
-	IEnumerator DoTrowBall(Vector3 velocity) 
+	IEnumerator DoThrowBall(Vector3 velocity) 
 	{
 		myRigidbody.isKinematic = false;
 		myRigidbody.useGravity = true;		
@@ -95,7 +95,7 @@ public class BallBase : MonoBehaviour
 		StartTrackingBall();
 	}
 
-	IEnumerator DoRremoteUpdatePos(BallData ball) 
+	IEnumerator DoRemoteUpdatePos(BallData ball) 
 	{
 		if(myRigidbody.isKinematic)	{
 			myRigidbody.isKinematic = false;
@@ -113,7 +113,7 @@ public class BallBase : MonoBehaviour
 
 	public void RemoteUpdatePos(BallData ball) 
 	{
-		StartCoroutine(DoRremoteUpdatePos(ball));
+		StartCoroutine(DoRemoteUpdatePos(ball));
 	}
 	
 	bool BallThrownOutOfBounds() 
@@ -147,8 +147,7 @@ public class BallBase : MonoBehaviour
 		// Speed that friction alone brings to rest after targetDistance, from d = v² / (2·a·g).
 		// With friction 0.5, g 9.81 and a 10 m throw, v = √98.1 ≈ 9.9 m/s.
 		float velocity = Mathf.Sqrt(2 * a * g * targetDistance);
-		Vector3 	velocityVector = targetDirection.normalized * velocity;
-		ThrowBall(velocityVector);	
+		ThrowBall(targetDirection.normalized * velocity);	
 	}
 
 	public void ResetPositionTo(Vector3 position)
@@ -191,7 +190,7 @@ public class BallBase : MonoBehaviour
 			myRigidbody.AddForce(frictionForce, ForceMode.Force);
 
 		//Rotate the ball
-	    float rotation = 360 * (myRigidbody.velocity.magnitude * Time.fixedDeltaTime) / (2 * 3.1415926535f * myTransform.localScale.x);
+	    float rotation = 360 * (myRigidbody.velocity.magnitude * Time.fixedDeltaTime) / (2 * Mathf.PI * myTransform.localScale.x);
 	    // hitGround is set only by a collision while tracking, so a thrown ball starts spinning
 	    // only after its first contact.
 	    if (hitGround)	    

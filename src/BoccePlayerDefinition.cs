@@ -37,10 +37,10 @@ public class BoccePlayerDefinition : ScriptableObjectSingleton<BoccePlayerDefini
             {
                 // Percent treats the adjust values as fractions added to 1, floored at 0.01 so the
                 // scale stays positive; for example -0.2 scales by 0.8 at full difference.
-                Vector2 offset1 = new Vector2(MathEx.Max(0.01f, 1f + precisionAdjust.x), MathEx.Max(0.01f, 1f + precisionAdjust.y));
-                Vector2 offset2 = new Vector2(MathEx.Max(0.01f, 1f + sigma2Adjust.x), MathEx.Max(0.01f, 1f + sigma2Adjust.y));
-                precision = Vector2.Lerp(precision, new Vector2(offset1.x * precision.x, offset1.y * precision.y), f);
-                sigma2 = Vector2.Lerp(sigma2, new Vector2(offset2.x * sigma2.x, offset2.y * sigma2.y), f);
+                Vector2 precisionScale = new Vector2(MathEx.Max(0.01f, 1f + precisionAdjust.x), MathEx.Max(0.01f, 1f + precisionAdjust.y));
+                Vector2 sigma2Scale = new Vector2(MathEx.Max(0.01f, 1f + sigma2Adjust.x), MathEx.Max(0.01f, 1f + sigma2Adjust.y));
+                precision = Vector2.Lerp(precision, new Vector2(precisionScale.x * precision.x, precisionScale.y * precision.y), f);
+                sigma2 = Vector2.Lerp(sigma2, new Vector2(sigma2Scale.x * sigma2.x, sigma2Scale.y * sigma2.y), f);
             }
         }
     }

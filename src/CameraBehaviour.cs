@@ -15,14 +15,14 @@ public class CameraBehaviour : MonoBehaviour {
 
     void OnMoveToInitialDone() {
         // Cleared after firing, so the callback runs only once even if later moves complete.
-        if (direttaEcce != null) direttaEcce();
-        direttaEcce = null;
+        if (onReturnDone != null) onReturnDone();
+        onReturnDone = null;
     }
 
 	private bool moveCam = false;
 	private Transform ballTransform;
     private Vector3 initialPosition;
-    MoveFromTo.MoveCompleteDelegate direttaEcce = null;
+    MoveFromTo.MoveCompleteDelegate onReturnDone = null;
 
     public static CameraBehaviour Instance() {
 		// Looks the camera up by the object name "Main Camera" on every call.
@@ -41,7 +41,7 @@ public class CameraBehaviour : MonoBehaviour {
 
     public void MoveToInitialPosition(MoveFromTo.MoveCompleteDelegate onDone) {
         moveCam = false;
-        direttaEcce = onDone;
+        onReturnDone = onDone;
         // Waits one second, then glides back at 30 units per second.
         StartCoroutine(DelayAndExecute(1, delegate () {
             move.Move(transform,transform.position,initialPosition,30);

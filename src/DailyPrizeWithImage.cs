@@ -36,7 +36,6 @@ public class DailyPrizeWithImage : MonoBehaviour {
 		
 		// Current Prize
 		var currentPrize = playerSettings.CurrentPrize();
-		var nextPrize = playerSettings.NextPrize();
 		
 		prizeLabel.ChangeText(currentPrize.prize + " (Coin)");
 		// Reopening resets the flag, so each showing accepts one tap.
@@ -52,7 +51,6 @@ public class DailyPrizeWithImage : MonoBehaviour {
 		var playerSettings = GGPlayerSettings.instance;
 
         if (playerSettings.isDailyCoinsActive()) {
-            var currentPrize = playerSettings.CurrentPrize();
             playerSettings.CollectDailyCoins();
         }
 		// The flag is set even when no reward was due, so repeated taps during the exit animation

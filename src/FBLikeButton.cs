@@ -18,10 +18,10 @@ public class FBLikeButton : MonoBehaviour {
     /// Hides itself once the page is liked; while hidden, only an external enable runs this again.
     /// </summary>
     public void Update() {
-        var name = GGPlayerSettings.instance;
-        var might_be_enabled = !name.Model.playerLikedFacebookPage;
-        if (gameObject.activeSelf != might_be_enabled) {
-            gameObject.SetActive(might_be_enabled);
+        var settings = GGPlayerSettings.instance;
+        var shouldBeActive = !settings.Model.playerLikedFacebookPage;
+        if (gameObject.activeSelf != shouldBeActive) {
+            gameObject.SetActive(shouldBeActive);
         }
     }
 }

@@ -8,7 +8,7 @@ public class HitSlider : MonoBehaviour
 
 	void OnEnable ()
 	{
-		var sprite = (UISprite)GetComponent<UISprite>();
+		var sprite = GetComponent<UISprite>();
 		width = sprite.width;
 		slider.transform.localPosition = new Vector3(-width / 2, 0, 0);
 	}

@@ -118,8 +118,8 @@ public class HumanPlayer : PlayerBase {
 		    dir.z = 0;
 		    // The aim point is pushed past the pointer by at least 10 px, or 0.45 × YDPI (144 px
 		    // at 320).
-		    Vector3 newDir = oriPos + dir.normalized * (dir.magnitude + Mathf.Max(GGScreenMetrics.instance.YDPI * 0.45f, 10));
-            Ray ray =  Camera.main.ScreenPointToRay(newDir);
+		    Vector3 aimScreenPoint = oriPos + dir.normalized * (dir.magnitude + Mathf.Max(GGScreenMetrics.instance.YDPI * 0.45f, 10));
+            Ray ray =  Camera.main.ScreenPointToRay(aimScreenPoint);
 			
 			//this pos are on the floor
 			float hitDistance;
@@ -133,8 +133,8 @@ public class HumanPlayer : PlayerBase {
 		
 	public override BallBase CreateBall (GameObject ballPrefab)
 	{
-		GameObject ball = Instantiate(ballPrefab) as GameObject; 					
-		BallBase bb =  ball.GetComponent<BallBase>();
+		GameObject ballObject = Instantiate(ballPrefab) as GameObject; 					
+		BallBase bb =  ballObject.GetComponent<BallBase>();
 		// The jack keeps its prefab look. Only player balls get a tag, an assembled model and a
 		// colour.
 		if(!bb.isJack) 

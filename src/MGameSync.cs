@@ -91,9 +91,9 @@ public struct MGameSync {
 			GetBallData(this.jack, network);
 		}
 
-		int tC = network.GetInt ();
+		int thrownCount = network.GetInt ();
 		this.thrown = new List<BallData> ();
-		for(int i = 0; i < tC; i++) {
+		for(int i = 0; i < thrownCount; i++) {
 			BallData ball = new BallData();
 			GetBallData(ball, network);
 			this.thrown.Add(ball);

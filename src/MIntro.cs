@@ -44,7 +44,7 @@ public struct MIntro {
 			{
 				return 0f;
 			}
-			return (float)multiplayerWins / (float)games;
+			return (float)multiplayerWins / games;
 		}
 	}
 	

@@ -6,10 +6,10 @@ public struct MPresetMessage
 
     public void Send(GGNetwork network)
     {
-        network.BeginWrite(9);
+        network.BeginWrite(MessageIDS.PRESET_MESSAGE);
         network.AddString(msg);
         network.EndWrite();
-        network.Send(true, 0);
+        network.Send(true, (byte)GGNetwork.NetworkEventRaiseOptions.ReceiverGroup.Others);
     }
 
     /// <summary>

@@ -9,12 +9,12 @@ public class PlayerDisplay : MonoBehaviour {
     public UILabel levelNameLabel;
 
     public void Init() {
-        var model = GGPlayerSettings.instance;
+        var settings = GGPlayerSettings.instance;
 
-        UITools.ChangeText(name, model.GetName());
-        GameConstants.SetFlag(flag, model.Model.flag);
-        UITools.ChangeText(levelLabel, model.Level());
-        UITools.ChangeText(levelNameLabel, model.LevelName());
+        UITools.ChangeText(name, settings.GetName());
+        GameConstants.SetFlag(flag, settings.Model.flag);
+        UITools.ChangeText(levelLabel, settings.Level());
+        UITools.ChangeText(levelNameLabel, settings.LevelName());
     }
 
     /// <summary>

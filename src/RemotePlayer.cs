@@ -76,8 +76,8 @@ public class RemotePlayer : PlayerBase {
 
 	public override BallBase CreateBall (GameObject ballPrefab)
 	{
-		GameObject b1 = (GameObject)GameObject.Instantiate (ballPrefab);
-		BallBase ballBase = b1.GetComponent<BallBase>();
+		GameObject ballObject = (GameObject)GameObject.Instantiate (ballPrefab);
+		BallBase ballBase = ballObject.GetComponent<BallBase>();
 		if (!ballBase.isJack) {
 			ballBase.PlayerTag = PlayerTag;
 

@@ -42,7 +42,7 @@ public class SinglePlayerLayer : UILayer
     }
 
     public void OnLeague() {
-        NavigationManager.instance.Push(this.league.gameObject, true);
+        NavigationManager.instance.Push(this.league, true);
         // Flags the menu tutorial as seen the first time the league opens, and saves only when the
         // flag changes.
         if (!GGPlayerSettings.instance.Model.shownMainMenuTutorial) {

@@ -17,11 +17,11 @@ public class StageGroupLine : MonoBehaviour {
         line.color = Color.Lerp(group.color, Color.black, 0.25f);
         leftEdge.color = rightEdge.color = group.color;
 
-        var trans = GetComponent<UIWidget>();
-        var pos = trans.cachedTransform.localPosition;
+        var widget = GetComponent<UIWidget>();
+        var pos = widget.cachedTransform.localPosition;
         pos.x = group.position.x;
         pos.y = group.position.y;
-        trans.cachedTransform.localPosition = pos;
+        widget.cachedTransform.localPosition = pos;
         // Only x is offset for the line; it stays on the group's own row.
         pos.y = 0;
 

@@ -9,8 +9,7 @@ public class TopPanel : MonoBehaviour
 	{
 		get
 		{
-			var navigation = NavigationManager.instance;
-			return navigation.GetObject<TopPanel>();
+			return NavigationManager.instance.GetObject<TopPanel>();
 		}
 	}
 
