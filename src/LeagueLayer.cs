@@ -218,7 +218,7 @@ public class LeagueLayer : LayerBase
 
         futura14.wrapMode = UITextLineWrapMode.None;
         // The placeholder gives the text instance a width, so the timer can be centred under the
-        // "vs" panel.
+        // "vs" sprite.
         time = futura14.addTextInstance("00:00:00", 0, 0);
         time.pixelsFromTopLeft((int)((-vs.localPosition.y + vs.height + (clockOnButton.height - time.height) * 0.5) / UI.scaleFactor), (int)((vs.localPosition.x + (vs.width - time.width) * 0.5) / UI.scaleFactor));
         addChild(time);
