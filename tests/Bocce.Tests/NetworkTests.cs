@@ -95,7 +95,7 @@ public class NetworkTests : IDisposable
 	Vector3 jackAt = new Vector3(0.3f, 0.5f, -6);
 	bool jackThrown;
 	List<bool> mine = new List<bool>();
-	int boardsSeen;
+	int boardsSeen, hostThrows;
 
 	public void Dispose()
 	{
@@ -114,12 +114,12 @@ public class NetworkTests : IDisposable
 		Assert.Equal(count, peer.types.Count(t => t == type));
 	}
 
-	// Runs host frames until its screen shows text.
-	string Until(string text)
+	// Runs host frames until its screen shows one of the texts.
+	string Until(params string[] texts)
 	{
 		string screen = "";
-		for (int i = 0; i < 100 && !screen.Contains(text); i++) screen = host.Do("frames 60", "screen");
-		Assert.Contains(text, screen);
+		for (int i = 0; i < 100 && !texts.Any(screen.Contains); i++) screen = host.Do("frames 60", "screen");
+		Assert.Contains(texts.FirstOrDefault(screen.Contains) ?? texts[0], screen);
 		return screen;
 	}
 
@@ -140,7 +140,7 @@ public class NetworkTests : IDisposable
 		mine.Send(peer.net);
 		WaitFor(MessageIDS.BEGIN_GAME_PLAY);
 		peer.net.Send(MessageIDS.BEGIN_GAME_PLAY, true);
-		host.Do("frames 200");
+		Until("Turn =");
 	}
 
 	static BallBase Ball(Vector3 at, bool active)
@@ -157,9 +157,8 @@ public class NetworkTests : IDisposable
 	void PeerThrows(int winner)
 	{
 		new MThrowBall { ballPosition = new Vector3(0, 0.5f, 9), ballVelocity = new Vector3(0, 0, -2) }.Send(peer.net);
-		// A real peer sends its board only once the ball has stopped: let the throw arrive before the host plays on.
-		Thread.Sleep(200);
-		host.Do("frames 300");
+		// A real peer sends its board only once the ball has stopped: wait until the host shows it at rest (8.61).
+		Until("(0.00, 0.50, 8.61)");
 		if (jackThrown) mine.Add(true);
 		jackThrown = true;
 		bool last = mine.Count(m => m) == 4;
@@ -178,7 +177,9 @@ public class NetworkTests : IDisposable
 	{
 		string screen = "";
 		for (int step = 0; step < 60 && !screen.Contains("Winner ="); step++) {
-			screen = host.Do("frames 600", "screen");
+			// Whoever throws next has a ball in hand once the last board is played.
+			if ((screen = Until("12.06)", "Winner =")).Contains("Winner =")) break;
+			WaitFor(MessageIDS.BOARD_UPDATE, hostThrows);
 			for (; boardsSeen < peer.Of<MBoardState>().Count; boardsSeen++) {
 				MBoardState b = peer.Of<MBoardState>()[boardsSeen];
 				if (!jackThrown) jackAt = b.jack.ballPosition;
@@ -203,6 +204,7 @@ public class NetworkTests : IDisposable
 	void HostThrows(bool jack)
 	{
 		host.Do("press 512 700", "move 512 " + (jack ? 450 : 600), "frames 2", "release");
+		WaitFor(MessageIDS.THROW_BALL, ++hostThrows);
 	}
 
 	string Saved() { return File.ReadAllText(Path.Combine(host.data, "player.json")); }
@@ -224,7 +226,7 @@ public class NetworkTests : IDisposable
 	{
 		Begin(false);
 		PeerThrows(0);
-		Assert.Contains("ball: Jack tag=0 " + At(jackAt), host.Do("frames 600", "screen"));
+		Until("ball: Jack tag=0 " + At(jackAt));
 		PeerThrows(0);
 		Assert.Contains("ball: Ball tag=1 " + At(jackAt), Until("Turn = Hosty throws"));
 		HostThrows(false);
@@ -335,8 +337,8 @@ public class NetworkTests : IDisposable
 			thrown = new List<BallData>(), inThrow = true, inThrowBall = new BallData(), isCamMoving = true }.Send(peer.net);
 		Until("Turn = Peer throws");
 		new MThrowBall { ballPosition = new Vector3(0, 0.5f, 9), ballVelocity = new Vector3(0, 0, -2) }.Send(peer.net);
-		// The throw is played, not stored behind a closed gate: the ball has left the hand.
-		Assert.DoesNotContain("ball: Ball tag=1 (-0.00, 0.50, 12.06)", host.Do("frames 300", "screen"));
+		// The throw is played, not stored behind a closed gate: the ball rolls from the hand to rest.
+		Until("ball: Ball tag=1 (0.00, 0.50, 8.61)");
 	}
 
 	[Fact]
