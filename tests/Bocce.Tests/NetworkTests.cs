@@ -176,7 +176,7 @@ public class NetworkTests : IDisposable
 	string PlayToEnd(int winner)
 	{
 		string screen = "";
-		for (int step = 0; step < 60 && !screen.Contains("Winner ="); step++) {
+		for (int step = 0; step < 60; step++) {
 			// Whoever throws next has a ball in hand once the last board is played.
 			if ((screen = Until("12.06)", "Winner =")).Contains("Winner =")) break;
 			WaitFor(MessageIDS.BOARD_UPDATE, hostThrows);
